@@ -60,7 +60,7 @@ namespace Norrivo
         List<Tab> tabs;
         public List<Tab> Tabs { get { return tabs; } }
 
-        public enumJustification Alignment;
+        public enumJustification Alignment = enumJustification.None;
 
 
         /// <summary>

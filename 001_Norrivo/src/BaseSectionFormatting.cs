@@ -10,6 +10,12 @@ using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Norrivo
 {
+    /// <summary>
+    /// Named page sizes, sorted by name (A10 comes before A2); each value is the index of its row
+    /// in BaseSectionFormatting.pageSizes.
+    /// </summary>
+    public enum enumPageSizes { A0, A1, A10, A2, A3, A4, A5, A6, A7, A8, A9, Custom, GovLetter, JuniorLegal, Ledger, Legal, Letter, Tabloid };
+
     public class BaseSectionFormatting
     {
         internal Header firstHeader, defaultHeader, evenHeader;
@@ -36,8 +42,8 @@ namespace Norrivo
         private uint[][] pageSizes = new uint[][]{
             new uint[]{47685,67416},
             new uint[]{33680,47685},
-            new uint[]{1474,33680},
-            new uint[]{23814,1474},
+            new uint[]{1474,2098},
+            new uint[]{23814,33680},
             new uint[]{16839,23814},
             new uint[]{11907,16839},
             new uint[]{8391,11907},
@@ -177,7 +183,7 @@ namespace Norrivo
 
                     break;
 
-                case enumHeaderFooterType.EvenAndDefault:
+                case enumHeaderFooterType.EvenAndOdd:
                 default:
                     evenHeader = FirstHeader;
                     defaultHeader = SecondHeader;

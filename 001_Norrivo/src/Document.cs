@@ -80,9 +80,9 @@ namespace Norrivo
         private OpenXmlPart currentHeaderOrFooterPart;
         private Settings documentSetting;
         /// <summary>
-        /// Abstract numbering definitions in creation order. Save numbers the instances by position
-        /// (index i gives NumberID i + 1), and paragraphs reference LevelId + 1, so a list's
-        /// LevelId is expected to match its index in this list.
+        /// Abstract numbering definitions in the order the lists were saved. Each one's
+        /// AbstractNumberId is its list's LevelId, and Save gives it the instance NumberID
+        /// AbstractNumberId + 1, which is what the list's paragraphs reference (LevelId + 1).
         /// </summary>
         private List<AbstractNum> abstractNumberList;
         private AbstractNum w_abstractNum;
@@ -332,7 +332,7 @@ namespace Norrivo
             new NumberingFormat() { Val = NumberFormatValues.Bullet },
             new LevelText() { Val = ThisListParagraph.BulletChar },
             new LevelJustification() { Val = LevelJustificationValues.Left },
-            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }),
+            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Right = ThisListParagraph.RightIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }),
             new RunProperties(new RunFonts() { Ascii = ThisListParagraph.BulletFont }));
                     break;
 
@@ -343,7 +343,7 @@ namespace Norrivo
             new NumberingFormat() { Val = NumberFormatValues.Decimal },
             new LevelText() { Val = "%1." },
             new LevelJustification() { Val = LevelJustificationValues.Left },
-            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
+            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Right = ThisListParagraph.RightIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
                     break;
 
                 case enumDocumentListType.LowerRoman:
@@ -353,7 +353,7 @@ namespace Norrivo
             new NumberingFormat() { Val = NumberFormatValues.LowerRoman },
             new LevelText() { Val = "%1." },
             new LevelJustification() { Val = LevelJustificationValues.Left },
-            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
+            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Right = ThisListParagraph.RightIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
                     break;
 
                 case enumDocumentListType.LowerLetter:
@@ -364,7 +364,7 @@ namespace Norrivo
             new NumberingFormat() { Val = NumberFormatValues.LowerLetter },
             new LevelText() { Val = "%1." },
             new LevelJustification() { Val = LevelJustificationValues.Left },
-            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
+            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Right = ThisListParagraph.RightIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
                     break;
 
                 case enumDocumentListType.UpperRoman:
@@ -374,7 +374,7 @@ namespace Norrivo
             new NumberingFormat() { Val = NumberFormatValues.UpperRoman },
             new LevelText() { Val = "%1." },
             new LevelJustification() { Val = LevelJustificationValues.Left },
-            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
+            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Right = ThisListParagraph.RightIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
                     break;
 
                 case enumDocumentListType.UpperLetter:
@@ -384,7 +384,7 @@ namespace Norrivo
             new NumberingFormat() { Val = NumberFormatValues.UpperLetter },
             new LevelText() { Val = "%1." },
             new LevelJustification() { Val = LevelJustificationValues.Left },
-            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
+            new ParagraphProperties(new Indentation() { Left = ThisListParagraph.LeftIndent.ToString(), Right = ThisListParagraph.RightIndent.ToString(), Hanging = ThisListParagraph.Hanging.ToString() }));
                     break;
             }
 
@@ -605,7 +605,7 @@ namespace Norrivo
             // Left, right, header and footer margins are cast to unsigned values. Top and bottom
             // are passed as they are.
             CurrentSectionProperties.Append(
-                new PageMargin() { Top = ThisSection.TopMargin, Bottom = ThisSection.BottomMargin, Left = (UInt32Value) ThisSection.LeftMargin, Right = (UInt32Value) ThisSection.RightMargin, Header = (UInt32Value)ThisSection.HeaderMargin, Footer = (UInt32Value)ThisSection.FooterMargin });
+                new PageMargin() { Top = ThisSection.TopMargin, Bottom = ThisSection.BottomMargin, Left = (UInt32Value)(uint)ThisSection.LeftMargin, Right = (UInt32Value)(uint)ThisSection.RightMargin, Header = (UInt32Value)(uint)ThisSection.HeaderMargin, Footer = (UInt32Value)(uint)ThisSection.FooterMargin });
 
             // 1 is treated as the default, so a page number restart is only written for other
             // start values.
@@ -860,7 +860,7 @@ namespace Norrivo
                     {
                         Stop.Val = (TabStopValues)CurrentTab.StopType;
                     }
-                    if (CurrentTab.LeaderChar != enumTabLeaderChars.None)
+                    if (CurrentTab.LeaderChar != enumLeaderChar.None)
                     {
                         Stop.Leader = (TabStopLeaderCharValues)CurrentTab.LeaderChar;
                     }
@@ -930,7 +930,7 @@ namespace Norrivo
             }
 
             // Alignment
-            if (ThisParagraph.Alignment != enumBasicParagraphAlignment.None)
+            if (ThisParagraph.Alignment != enumJustification.None)
             {
                 ThisElement.Append(new Justification() { Val = (JustificationValues)ThisParagraph.Alignment });
             }
@@ -980,7 +980,7 @@ namespace Norrivo
             {
                 if (TextFormat.Hidden == true)
                 {
-                    CurrentStyleRunProperties.Append(new Hidden());
+                    CurrentStyleRunProperties.Append(new Vanish());
                 }
             }
 
@@ -1010,14 +1010,6 @@ namespace Norrivo
             }
 
             // font RightToLeftText
-            if (TextFormat.RightToLeft != null || RightToLeft)
-            {
-                if (RightToLeft)
-                {
-                    if (TextFormat.RightToLeft == null || TextFormat.RightToLeft == true)
-                    { CurrentStyleRunProperties.Append(new RightToLeftText()); }
-                }
-            }
             if ((RightToLeft && (TextFormat.RightToLeft == null || TextFormat.RightToLeft == true)) || ((TextFormat.RightToLeft != null && TextFormat.RightToLeft == true) ))
             {
                 CurrentStyleRunProperties.Append(new RightToLeftText());
@@ -1093,7 +1085,7 @@ namespace Norrivo
             {
                 if (CurrentRun.Hidden == true)
                 {
-                    CurrentRunProperties.Append(new Hidden());
+                    CurrentRunProperties.Append(new Vanish());
                 }
             }
 
@@ -1105,6 +1097,12 @@ namespace Norrivo
             else if (SecondaryFormat.FontColour != "" && SecondaryFormat.FontColour != null)
             {
                 CurrentRunProperties.Append(new Color() { Val = SecondaryFormat.FontColour });
+            }
+
+            // highlight
+            if (CurrentRun.HighLight != HighlightColorValues.None)
+            {
+                CurrentRunProperties.Append(new Highlight() { Val = CurrentRun.HighLight });
             }
 
             // style for underlined
@@ -1316,10 +1314,15 @@ namespace Norrivo
                 properties.Append(new TableWidth() { Width = ThisTable.Width.ToString(), Type = (TableWidthUnitValues)ThisTable.WidthType});
             }
 
-            if (ThisTable.Alignment != enumBasicTableAlignment.Inherited)
+            if (ThisTable.Alignment != enumTableRowAlignment.Inherited)
             {
                 // The table alignment enum is cast straight onto TableRowAlignmentValues.
                 properties.Append(new TableJustification() { Val = (TableRowAlignmentValues)ThisTable.Alignment});
+            }
+
+            if (ThisTable.LeftIndentation != 0)
+            {
+                properties.Append(new TableIndentation() { Width = ThisTable.LeftIndentation, Type = (TableWidthUnitValues)ThisTable.LeftIndentationUnits });
             }
 
             TableBorders borders = new TableBorders();
@@ -1450,6 +1453,29 @@ namespace Norrivo
             if (ThisTable.TableLayout != TableLayoutValues.Autofit)
             {
                 properties.Append(new TableLayout() { Type = (TableLayoutValues)ThisTable.TableLayout });
+            }
+
+            // A cell margin of -1 is not set, so each side is written only when it is 0 or more.
+            if (ThisTable.CellTopMargin >= 0 || ThisTable.CellLeftMargin >= 0 || ThisTable.CellBottomMargin >= 0 || ThisTable.CellRightMargin >= 0)
+            {
+                TableCellMarginDefault cellMargins = new TableCellMarginDefault();
+                if (ThisTable.CellTopMargin >= 0)
+                {
+                    cellMargins.Append(new TopMargin() { Width = ThisTable.CellTopMargin.ToString(), Type = (TableWidthUnitValues)ThisTable.CellTopMarginUnits });
+                }
+                if (ThisTable.CellLeftMargin >= 0)
+                {
+                    cellMargins.Append(new StartMargin() { Width = ThisTable.CellLeftMargin.ToString(), Type = (TableWidthUnitValues)ThisTable.CellLeftMarginUnits });
+                }
+                if (ThisTable.CellBottomMargin >= 0)
+                {
+                    cellMargins.Append(new BottomMargin() { Width = ThisTable.CellBottomMargin.ToString(), Type = (TableWidthUnitValues)ThisTable.CellBottomMarginUnits });
+                }
+                if (ThisTable.CellRightMargin >= 0)
+                {
+                    cellMargins.Append(new EndMargin() { Width = ThisTable.CellRightMargin.ToString(), Type = (TableWidthUnitValues)ThisTable.CellRightMarginUnits });
+                }
+                properties.Append(cellMargins);
             }
             // All conditional formatting flags are off, so table style banding and header rows do
             // not apply.
@@ -1591,7 +1617,7 @@ namespace Norrivo
                         tableCellProperties.Append(new Shading() { Val = ShadingPatternValues.Clear, Color = "auto", Fill = ThisCell.BackgroundColour });
                     }
 
-                    if (ThisCell.VerticalAlignment != enumBasicTableVerticalAlignment.Top)
+                    if (ThisCell.VerticalAlignment != enumTableVerticalAlignment.Top)
                     {
                         tableCellProperties.Append(new TableCellVerticalAlignment() { Val = (TableVerticalAlignmentValues)ThisCell.VerticalAlignment });
                     }
@@ -1731,11 +1757,12 @@ namespace Norrivo
                 // append all instances
                 for (int i = 0; i < abstractNumberList.Count; i++)
                 {
-                    // Instance i + 1 points at abstract definition i. This matches the LevelId + 1
-                    // references written on list paragraphs.
+                    // The instance is keyed by the definition's own id, the list's LevelId, so it
+                    // matches the LevelId + 1 references written on list paragraphs.
+                    int AbstractId = abstractNumberList[i].AbstractNumberId;
                     w_numbering.Append(
                         new NumberingInstance(
-                        new AbstractNumId() { Val = i }){ NumberID = (i+1)});
+                        new AbstractNumId() { Val = AbstractId }){ NumberID = (AbstractId+1)});
                 }
 
                 // save w_numbering as child of numberingDefinitionPart

@@ -11,7 +11,9 @@ namespace Norrivo
 {
     //Defines the type of width setting of a table 
     public enum enumTableWidthUnit { Nil, Pct, Dxa, Auto }
-    public enum enumTableRowAlignment { Left, Center, Right }
+    //Defines the border styles in use, numbered as the SDK's BorderValues that they are cast onto
+    public enum enumBorderValues { None = 1, Single = 2 }
+    public enum enumTableRowAlignment { Left, Center, Right, Inherited }
     /// <summary>
     /// A table with a fixed number of columns chosen at construction; every row added later gets
     /// that same cell count.

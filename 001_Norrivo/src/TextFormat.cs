@@ -9,7 +9,8 @@ using WP = DocumentFormat.OpenXml.Wordprocessing;
 namespace Norrivo
 {
     //Defines the horizontal justification of a paragraph
-    public enum enumJustification { Both = 5, Center = 2, Distribute = 7, Left = 0, NumTab = 8, Right = 3 };
+    //None is no JustificationValues value: the paragraph writes no alignment and keeps its style's
+    public enum enumJustification { Both = 5, Center = 2, Distribute = 7, Left = 0, NumTab = 8, Right = 3, None = -1 };
 
     //Defines how the line spacing of a paragraph is interpreted
     public enum enumLineSpacing { AtLeast = 2, Auto = 0, Exact = 1 };

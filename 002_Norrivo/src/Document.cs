@@ -185,8 +185,7 @@ namespace Norrivo
         (OpenXmlElement) multiLevelType,
         (OpenXmlElement) templateCode
       });
-      // The abstract id comes from LevelId, while Save renumbers instances by list position, so
-      // the two must agree.
+      // The abstract id comes from LevelId; Save keys the list's instance by it, as LevelId + 1.
       this.w_abstractNum.AbstractNumberId = (Int32Value) ThisListParagraph.LevelId;
       switch (ThisListParagraph.ListType)
       {
@@ -284,6 +283,7 @@ namespace Norrivo
     {
       Indentation indentation = new Indentation();
       indentation.Left = new StringValue(ThisListParagraph.LeftIndent.ToString());
+      indentation.Right = new StringValue(ThisListParagraph.RightIndent.ToString());
       indentation.Hanging = new StringValue(ThisListParagraph.Hanging.ToString());
       ThisLevel.Append(new OpenXmlElement[1]
       {
@@ -373,9 +373,8 @@ namespace Norrivo
           this.SaveNumberedListFormat((NumberedList) Item);
           foreach (Paragraph listOfParagraph in ((NumberedList) Item).listOfParagraphs)
           {
-            // Each list paragraph points to the numbering instance LevelId + 1. Save creates
-            // instance ids index + 1 for each abstract list, so LevelId must match the list's
-            // order in abstractNumberList.
+            // Each list paragraph points to the numbering instance LevelId + 1, the id Save gives
+            // the instance of the list's abstract definition (AbstractNumberId = LevelId).
             this.w_numPr = new NumberingProperties(new OpenXmlElement[2]
             {
               (OpenXmlElement) new NumberingLevelReference()
@@ -950,7 +949,7 @@ namespace Norrivo
       if (hidden.HasValue && hidden.Value)
         CurrentStyleRunProperties.Append(new OpenXmlElement[1]
         {
-          (OpenXmlElement) new Hidden()
+          (OpenXmlElement) new Vanish()
         });
       if (TextFormat.FontColour != "")
       {
@@ -1065,7 +1064,7 @@ namespace Norrivo
       if (hidden.HasValue && hidden.Value)
         CurrentRunProperties.Append(new OpenXmlElement[1]
         {
-          (OpenXmlElement) new Hidden()
+          (OpenXmlElement) new Vanish()
         });
       if (CurrentRun.FontColour != "")
       {
@@ -1076,7 +1075,25 @@ namespace Norrivo
           (OpenXmlElement) color
         });
       }
-      else if (SecondaryFormat.FontColour != "" && CurrentRun.UnderLine.HasValue)
+      else if (SecondaryFormat.FontColour != "")
+      {
+        Color color = new Color();
+        color.Val = (StringValue) SecondaryFormat.FontColour;
+        CurrentRunProperties.Append(new OpenXmlElement[1]
+        {
+          (OpenXmlElement) color
+        });
+      }
+      if (CurrentRun.HighLight != HighlightColorValues.None)
+      {
+        Highlight highlight = new Highlight();
+        highlight.Val = (EnumValue<HighlightColorValues>) CurrentRun.HighLight;
+        CurrentRunProperties.Append(new OpenXmlElement[1]
+        {
+          (OpenXmlElement) highlight
+        });
+      }
+      if (CurrentRun.UnderLine.HasValue)
       {
         Underline underline = new Underline();
         underline.Val = (EnumValue<UnderlineValues>) CurrentRun.UnderLineStyle;
@@ -1335,6 +1352,16 @@ namespace Norrivo
           (OpenXmlElement) tableJustification
         });
       }
+      if (ThisTable.LeftIndentation != 0)
+      {
+        TableIndentation tableIndentation = new TableIndentation();
+        tableIndentation.Width = (Int32Value) ThisTable.LeftIndentation;
+        tableIndentation.Type = (EnumValue<TableWidthUnitValues>) ThisTable.LeftIndentationUnits;
+        tableProperties.Append(new OpenXmlElement[1]
+        {
+          (OpenXmlElement) tableIndentation
+        });
+      }
       TableBorders tableBorders = new TableBorders();
       if (ThisTable.TopBorder != BorderValues.None)
       {
@@ -1425,6 +1452,55 @@ namespace Norrivo
         tableProperties.Append(new OpenXmlElement[1]
         {
           (OpenXmlElement) tableLayout
+        });
+      }
+      // A cell margin of -1 is not set, so each side is written only when it is 0 or more.
+      if (ThisTable.CellTopMargin >= 0 || ThisTable.CellLeftMargin >= 0 || ThisTable.CellBottomMargin >= 0 || ThisTable.CellRightMargin >= 0)
+      {
+        TableCellMarginDefault cellMarginDefault = new TableCellMarginDefault();
+        if (ThisTable.CellTopMargin >= 0)
+        {
+          TopMargin topMargin = new TopMargin();
+          topMargin.Width = (StringValue) ThisTable.CellTopMargin.ToString();
+          topMargin.Type = (EnumValue<TableWidthUnitValues>) ThisTable.CellTopMarginUnits;
+          cellMarginDefault.Append(new OpenXmlElement[1]
+          {
+            (OpenXmlElement) topMargin
+          });
+        }
+        if (ThisTable.CellLeftMargin >= 0)
+        {
+          StartMargin startMargin = new StartMargin();
+          startMargin.Width = (StringValue) ThisTable.CellLeftMargin.ToString();
+          startMargin.Type = (EnumValue<TableWidthUnitValues>) ThisTable.CellLeftMarginUnits;
+          cellMarginDefault.Append(new OpenXmlElement[1]
+          {
+            (OpenXmlElement) startMargin
+          });
+        }
+        if (ThisTable.CellBottomMargin >= 0)
+        {
+          BottomMargin bottomMargin = new BottomMargin();
+          bottomMargin.Width = (StringValue) ThisTable.CellBottomMargin.ToString();
+          bottomMargin.Type = (EnumValue<TableWidthUnitValues>) ThisTable.CellBottomMarginUnits;
+          cellMarginDefault.Append(new OpenXmlElement[1]
+          {
+            (OpenXmlElement) bottomMargin
+          });
+        }
+        if (ThisTable.CellRightMargin >= 0)
+        {
+          EndMargin endMargin = new EndMargin();
+          endMargin.Width = (StringValue) ThisTable.CellRightMargin.ToString();
+          endMargin.Type = (EnumValue<TableWidthUnitValues>) ThisTable.CellRightMarginUnits;
+          cellMarginDefault.Append(new OpenXmlElement[1]
+          {
+            (OpenXmlElement) endMargin
+          });
+        }
+        tableProperties.Append(new OpenXmlElement[1]
+        {
+          (OpenXmlElement) cellMarginDefault
         });
       }
       TableLook tableLook = new TableLook();
@@ -1730,7 +1806,7 @@ namespace Norrivo
       // final values. They are appended last in the body.
       this.AddSectionProperties((BaseSectionFormatting) this, this.documentSectionProperties);
       // Numbering is only written when a list was saved. Abstract definitions go in before the
-      // instances, and instance index + 1 points to abstract index.
+      // instances, and instance AbstractNumberId + 1 points to its abstract definition.
       if (this.w_numbering != null)
       {
         foreach (AbstractNum abstractNum in this.abstractNumberList)
@@ -1740,14 +1816,15 @@ namespace Norrivo
           });
         for (int index = 0; index < this.abstractNumberList.Count; ++index)
         {
+          int abstractId = (int) this.abstractNumberList[index].AbstractNumberId;
           NumberingInstance numberingInstance = new NumberingInstance(new OpenXmlElement[1]
           {
             (OpenXmlElement) new AbstractNumId()
             {
-              Val = new Int32Value(index)
+              Val = new Int32Value(abstractId)
             }
           });
-          numberingInstance.NumberID = new Int32Value(index + 1);
+          numberingInstance.NumberID = new Int32Value(abstractId + 1);
           this.w_numbering.Append(new OpenXmlElement[1]
           {
             (OpenXmlElement) numberingInstance
@@ -1985,7 +2062,7 @@ namespace Norrivo
       PageSize pageSize = new PageSize();
       pageSize.Width = Section.PageWidth;
       pageSize.Height = Section.PageHeight;
-      pageSize.Orient = (EnumValue<PageOrientationValues>) Section.PageOrientation;
+      pageSize.Orient = (EnumValue<PageOrientationValues>) (PageOrientationValues) Section.PageOrientation;
       XmlSection.Append(new OpenXmlElement[1]
       {
         (OpenXmlElement) pageSize
