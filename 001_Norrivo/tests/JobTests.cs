@@ -11,18 +11,18 @@ namespace Norrivo.Tests
     public class JobTests
     {
         [Fact]
-        public void Job01_Document_TakesItemsAndSavesOnCloseAndDispose()
+        public void Job01_Document_AutosavesOnClose_AndTakesItemsAndSave()
         {
             string ClosedFile = TestFiles.NewPath();
-            Document Closed = new Document(ClosedFile, new Paragraph("first"), new Table(1, 1));
+            Document Closed = new Document(ClosedFile);
+            Closed.Append(new Paragraph("first"), new Table(1, 1));
             Closed.Append(new Paragraph("second"));
-            Closed.Save();
             Closed.Close();
 
             string DisposedFile = TestFiles.NewPath();
-            using (Document Disposed = new Document(DisposedFile))
+            using (Document Disposed = new Document(DisposedFile, new Paragraph("saved")))
             {
-                Disposed.Append(new Paragraph("autosaved"));
+                Disposed.Save();
             }
 
             using (var Saved = TestFiles.Open(ClosedFile))
@@ -33,7 +33,7 @@ namespace Norrivo.Tests
             }
             using (var Saved = TestFiles.Open(DisposedFile))
             {
-                Assert.Equal("autosaved", TestFiles.Body(Saved).InnerText);
+                Assert.Equal("saved", TestFiles.Body(Saved).InnerText);
             }
         }
 
