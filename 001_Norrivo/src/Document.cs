@@ -1518,8 +1518,8 @@ namespace Norrivo
 
             TableRow wordRow = null;
             TableCell wordCell = null;
-            // The map is per table. It is created only when a spanning cell turns up, and a nested
-            // table resets the shared field while it is being built.
+            // The map is per table. It is created only when a spanning cell turns up; a nested table
+            // builds its own, and the outer one is put back after it.
             mergeMap = null;  // reset MergeMap
 
 
@@ -1703,7 +1703,9 @@ namespace Norrivo
                                 
                                     break;
                                 case enumCellContentType.Table:
+                                    char[,] OuterMergeMap = mergeMap;
                                     DocumentFormat.OpenXml.Wordprocessing.Table nestedTable = CreateWordTable(CurrentContent.Table);
+                                    mergeMap = OuterMergeMap;
                                     wordCell.Append(nestedTable);
 
                                     // if the last element is another table, need to add a dummy paragraph between tables and at the end of the cell.

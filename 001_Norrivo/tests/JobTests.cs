@@ -6,37 +6,10 @@ namespace Norrivo.Tests
 {
     /// <summary>
     /// One test a job (../shared/JOBS.md), each building a document through the public calls and
-    /// reading the saved file back.
+    /// reading the saved file back; jobs 1, 6 and 8 are in common/tests/SharedTests.cs.
     /// </summary>
     public class JobTests
     {
-        [Fact]
-        public void Job01_Document_AutosavesOnClose_AndTakesItemsAndSave()
-        {
-            string ClosedFile = TestFiles.NewPath();
-            Document Closed = new Document(ClosedFile);
-            Closed.Append(new Paragraph("first"), new Table(1, 1));
-            Closed.Append(new Paragraph("second"));
-            Closed.Close();
-
-            string DisposedFile = TestFiles.NewPath();
-            using (Document Disposed = new Document(DisposedFile, new Paragraph("saved")))
-            {
-                Disposed.Save();
-            }
-
-            using (var Saved = TestFiles.Open(ClosedFile))
-            {
-                W.Body Body = TestFiles.Body(Saved);
-                Assert.Equal(new[] { "first", "second" }, Body.Elements<W.Paragraph>().Select(P => P.InnerText));
-                Assert.Single(Body.Elements<W.Table>());
-            }
-            using (var Saved = TestFiles.Open(DisposedFile))
-            {
-                Assert.Equal("saved", TestFiles.Body(Saved).InnerText);
-            }
-        }
-
         [Fact]
         public void Job02_RunFormatting_FallsBackToTheParagraph()
         {
@@ -194,52 +167,6 @@ namespace Norrivo.Tests
         }
 
         [Fact]
-        public void Job06_Lists_InTheBodyACellAndAHeader()
-        {
-            string FileName = TestFiles.NewPath();
-            using (Document Doc = new Document(FileName))
-            {
-                NumberedList Steps = new NumberedList(enumDocumentListType.UpperRoman, 3) { LeftIndent = 800, RightIndent = 400, Hanging = 300, SpacingBefore = 60, SpacingAfter = 80 };
-                Steps.Append("one", "two");
-                Steps.Append(new Paragraph("three"));
-                NumberedList Bullets = new NumberedList('o', "Courier New");
-                Bullets.Append("dot");
-                NumberedList CellList = new NumberedList(enumDocumentListType.LowerLetter);
-                CellList.Append("in cell");
-                Table Grid = new Table(1, 1);
-                Grid[0][0].Append(CellList);
-                NumberedList HeaderList = new NumberedList('-');
-                HeaderList.Append("in header");
-
-                Doc.Append(new Header(HeaderList), null);
-                Doc.Append(Steps, Bullets, Grid);
-            }
-
-            using (var Saved = TestFiles.Open(FileName))
-            {
-                W.Paragraph[] Body = TestFiles.Body(Saved).Descendants<W.Paragraph>().Where(P => P.InnerText != "").ToArray();
-                Assert.Equal(new[] { "one", "two", "three", "dot", "in cell" }, Body.Select(P => P.InnerText));
-                foreach (W.Paragraph Item in Body.Take(3))
-                {
-                    W.Level Roman = TestFiles.ListLevel(Saved, Item);
-                    Assert.Equal(W.NumberFormatValues.UpperRoman, Roman.NumberingFormat.Val.Value);
-                    Assert.Equal(3, Roman.StartNumberingValue.Val.Value);
-                    W.Indentation Indent = Roman.PreviousParagraphProperties.Indentation;
-                    Assert.Equal(new[] { "800", "400", "300" }, new[] { Indent.Left.Value, Indent.Right.Value, Indent.Hanging.Value });
-                    Assert.Equal(new[] { "60", "80" }, new[] { Item.ParagraphProperties.SpacingBetweenLines.Before.Value, Item.ParagraphProperties.SpacingBetweenLines.After.Value });
-                }
-                W.Level Bullet = TestFiles.ListLevel(Saved, Body[3]);
-                Assert.Equal(W.NumberFormatValues.Bullet, Bullet.NumberingFormat.Val.Value);
-                Assert.Equal("o", Bullet.LevelText.Val.Value);
-                Assert.Equal("Courier New", Bullet.NumberingSymbolRunProperties.RunFonts.Ascii.Value);
-                Assert.Equal(W.NumberFormatValues.LowerLetter, TestFiles.ListLevel(Saved, Body[4]).NumberingFormat.Val.Value);
-
-                W.Paragraph InHeader = Saved.MainDocumentPart.HeaderParts.Single().Header.Elements<W.Paragraph>().Single();
-                Assert.Equal("-", TestFiles.ListLevel(Saved, InHeader).LevelText.Val.Value);
-            }
-        }
-
-        [Fact]
         public void Job07_Tables_WriteTheirPropertiesCellsAndContents()
         {
             string FileName = TestFiles.NewPath();
@@ -306,37 +233,6 @@ namespace Norrivo.Tests
                 Assert.Equal(W.TableVerticalAlignmentValues.Bottom, Shaded.TableCellVerticalAlignment.Val.Value);
 
                 Assert.Null(Tables[1].GetFirstChild<W.TableProperties>().TableJustification);
-            }
-        }
-
-        [Fact]
-        public void Job08_Pictures_InAParagraphACellAndAHeader()
-        {
-            string FileName = TestFiles.NewPath();
-            string PictureFile = TestFiles.PictureFile(40, 20);
-            using (Document Doc = new Document(FileName))
-            {
-                Image FromFile = new Image(PictureFile) { Scaling = 50, BorderColour = "FF0000", BorderWidth = 0.6 };
-                Image FromBytes = new Image(TestFiles.Picture(10, 10)) { WidthScaling = 200, HeightScaling = 300 };
-                Table Grid = new Table(1, 1);
-                Grid[0][0].Append(new Image(TestFiles.Picture(8, 8)));
-
-                Doc.Append(new Header(new Paragraph(new Image(PictureFile))), null);
-                Doc.Append(new Paragraph(FromFile, FromBytes), Grid);
-            }
-
-            using (var Saved = TestFiles.Open(FileName))
-            {
-                W.Drawing[] Drawings = TestFiles.Body(Saved).Descendants<W.Drawing>().ToArray();
-                Assert.Equal(new[] { "190500x95250", "190500x285750", "76200x76200" }, Drawings.Select(D => D.Inline.Extent.Cx.Value + "x" + D.Inline.Extent.Cy.Value));
-                Assert.Equal(6350, Drawings[0].Descendants<DocumentFormat.OpenXml.Drawing.Outline>().Single().Width.Value);
-                foreach (var Blip in TestFiles.Body(Saved).Descendants<DocumentFormat.OpenXml.Drawing.Blip>())
-                {
-                    Assert.IsType<DocumentFormat.OpenXml.Packaging.ImagePart>(Saved.MainDocumentPart.GetPartById(Blip.Embed.Value));
-                }
-                var HeaderPart = Saved.MainDocumentPart.HeaderParts.Single();
-                var HeaderBlip = HeaderPart.Header.Descendants<DocumentFormat.OpenXml.Drawing.Blip>().Single();
-                Assert.True(((DocumentFormat.OpenXml.Packaging.ImagePart)HeaderPart.GetPartById(HeaderBlip.Embed.Value)).GetStream().Length > 0);
             }
         }
 

@@ -1712,7 +1712,11 @@ namespace Norrivo
                   }
                   continue;
                 case enumCellContentType.Table:
+                  // The nested table builds its own merge map, so this table's map is put back
+                  // after it.
+                  char[,] outerMergeMap = this.mergeMap;
                   DocumentFormat.OpenXml.Wordprocessing.Table innerTable = this.CreateWordTable(content.Table, UniqueId);
+                  this.mergeMap = outerMergeMap;
                   tableCell.Append(new OpenXmlElement[1]
                   {
                     (OpenXmlElement) innerTable

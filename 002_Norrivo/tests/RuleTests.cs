@@ -6,18 +6,12 @@ using W = DocumentFormat.OpenXml.Wordprocessing;
 namespace Norrivo.Tests
 {
     /// <summary>
-    /// The rules and error paths that the jobs rest on, related cases grouped.
+    /// The rules and error paths that the jobs rest on, related cases grouped; those whose calls are
+    /// the same in both libraries are in common/tests/SharedTests.cs.
     /// </summary>
     public class RuleTests
     {
         #region Values that are refused
-
-        [Fact]
-        public void Document_APathThatCannotBeCreated_Throws()
-        {
-            Exception Thrown = Assert.ThrowsAny<Exception>(() => new Document(TestFiles.NewPath("/missing/out.docx")));
-            Assert.StartsWith("Cannot create Document. ", Thrown.Message);
-        }
 
         [Fact]
         public void BadValues_Throw()
@@ -51,25 +45,6 @@ namespace Norrivo.Tests
         }
 
         [Fact]
-        public void FirstLineAndHangingIndentation_ExcludeEachOther()
-        {
-            Paragraph Hanging = new Paragraph("a") { FirstLineIndentation = 200, HangingIndentation = 300 };
-            Paragraph FirstLine = new Paragraph("b") { HangingIndentation = 300, FirstLineIndentation = 200 };
-            string FileName = TestFiles.NewPath();
-            using (Document Doc = new Document(FileName, Hanging, FirstLine))
-            {
-            }
-            using (var Saved = TestFiles.Open(FileName))
-            {
-                W.Indentation[] Indents = TestFiles.Body(Saved).Descendants<W.Indentation>().ToArray();
-                Assert.Equal("300", Indents[0].Hanging.Value);
-                Assert.Null(Indents[0].FirstLine);
-                Assert.Equal("200", Indents[1].FirstLine.Value);
-                Assert.Null(Indents[1].Hanging);
-            }
-        }
-
-        [Fact]
         public void StyleId_IsFoundOnceTheStyleIsSaved_AndEmptyForAnUnknownName()
         {
             Style Saved = new Style("Rule Saved Style");
@@ -87,37 +62,6 @@ namespace Norrivo.Tests
         #region Lists, tables and pictures
 
         [Fact]
-        public void Lists_InTwoDocumentsOfOneProcess_AndOutOfCreationOrder_KeepTheirNumbering()
-        {
-            NumberedList Earlier = new NumberedList(enumDocumentListType.UpperLetter);
-            Earlier.Append("earlier");
-            NumberedList Roman = new NumberedList(enumDocumentListType.LowerRoman);
-            Roman.Append("roman");
-            NumberedList Bullets = new NumberedList('*');
-            Bullets.Append("bullet");
-
-            string FirstFile = TestFiles.NewPath();
-            using (Document Doc = new Document(FirstFile, Earlier))
-            {
-            }
-            string SecondFile = TestFiles.NewPath();
-            using (Document Doc = new Document(SecondFile, Bullets, Roman))
-            {
-            }
-
-            using (var Saved = TestFiles.Open(FirstFile))
-            {
-                Assert.Equal(W.NumberFormatValues.UpperLetter, TestFiles.ListLevel(Saved, TestFiles.Body(Saved).GetFirstChild<W.Paragraph>()).NumberingFormat.Val.Value);
-            }
-            using (var Saved = TestFiles.Open(SecondFile))
-            {
-                W.Paragraph[] Items = TestFiles.Body(Saved).Elements<W.Paragraph>().ToArray();
-                Assert.Equal(W.NumberFormatValues.Bullet, TestFiles.ListLevel(Saved, Items[0]).NumberingFormat.Val.Value);
-                Assert.Equal(W.NumberFormatValues.LowerRoman, TestFiles.ListLevel(Saved, Items[1]).NumberingFormat.Val.Value);
-            }
-        }
-
-        [Fact]
         public void RowSpan_IsClippedAtTheBottomEdge()
         {
             Table Grid = new Table(2, 2);
@@ -132,23 +76,6 @@ namespace Norrivo.Tests
                 Assert.Equal(2, Rows.Length);
                 Assert.Equal(W.MergedCellValues.Restart, Rows[1].Descendants<W.VerticalMerge>().Single().Val.Value);
                 Assert.Empty(Rows[0].Descendants<W.VerticalMerge>());
-            }
-        }
-
-        [Fact]
-        public void Picture_AMissingFile_WritesItsMessageAsText()
-        {
-            string Missing = TestFiles.NewPath(".png");
-            Table Grid = new Table(1, 1);
-            Grid[0][0].Append(new Image(Missing));
-            string FileName = TestFiles.NewPath();
-            using (Document Doc = new Document(FileName, new Paragraph(new Image(Missing)), Grid))
-            {
-            }
-            using (var Saved = TestFiles.Open(FileName))
-            {
-                Assert.Equal(new[] { "File Not found at " + Missing, "File Not found at " + Missing }, TestFiles.Body(Saved).Descendants<W.Text>().Select(T => T.Text));
-                Assert.Empty(Saved.MainDocumentPart.ImageParts);
             }
         }
 
