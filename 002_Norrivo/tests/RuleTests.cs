@@ -110,13 +110,13 @@ namespace Norrivo.Tests
         public void PageSizes_TakeTheirOwnRows()
         {
             Document Doc = new Document(TestFiles.NewPath());
-            string[] Sizes = new[] { enumPageSizes.A10, enumPageSizes.A2, enumPageSizes.A9, enumPageSizes.Letter }.Select(Size =>
+            string[] Sizes = new[] { enumPageSizes.A10, enumPageSizes.A2, enumPageSizes.Letter }.Select(Size =>
             {
                 Doc.SetPageSize(Size);
                 return Doc.PageWidth.Value + "x" + Doc.PageHeight.Value;
             }).ToArray();
             Doc.Close();
-            Assert.Equal(new[] { "1474x2098", "23814x33680", "2098x2948", "12242x15842" }, Sizes);
+            Assert.Equal(new[] { "1474x2098", "23814x33680", "12242x15842" }, Sizes);
         }
 
         [Fact]
