@@ -202,35 +202,7 @@ namespace Norrivo.Tests
 
             using (var Saved = TestFiles.Open(FileName))
             {
-                W.Table[] Tables = TestFiles.Body(Saved).Elements<W.Table>().ToArray();
-                W.TableProperties Props = Tables[0].GetFirstChild<W.TableProperties>();
-                Assert.Equal(new[] { "tblW", "jc", "tblInd", "tblBorders", "tblLayout", "tblCellMar", "tblLook" }, Props.ChildElements.Select(E => E.LocalName));
-                Assert.Equal("5000", Props.TableWidth.Width.Value);
-                Assert.Equal(W.TableWidthUnitValues.Pct, Props.TableWidth.Type.Value);
-                Assert.Equal(W.TableRowAlignmentValues.Center, Props.TableJustification.Val.Value);
-                Assert.Equal(144, Props.TableIndentation.Width.Value);
-                Assert.Equal(W.TableWidthUnitValues.Dxa, Props.TableIndentation.Type.Value);
-                Assert.Equal(W.TableLayoutValues.Fixed, Props.TableLayout.Type.Value);
-                Assert.Equal(new[] { "top:0", "start:100" }, Props.TableCellMarginDefault.ChildElements.Select(E => E.LocalName + ":" + E.GetAttributes().Single(A => A.LocalName == "w").Value));
-                Assert.Equal(new[] { "top", "start", "bottom", "end", "insideH" }, Props.TableBorders.ChildElements.Select(E => E.LocalName));
-                Assert.All(Props.TableBorders.Elements<W.BorderType>(), B => Assert.Equal("FF0000:8", B.Color.Value + ":" + B.Size.Value));
-                Assert.Equal("3000", Tables[0].GetFirstChild<W.TableGrid>().GetFirstChild<W.GridColumn>().Width.Value);
-
-                W.TableRow[] Rows = Tables[0].Elements<W.TableRow>().ToArray();
-                Assert.Equal(5, Rows.Length);
-                Assert.Equal(new[] { "text", "more" }, Rows[0].Elements<W.TableCell>().First().Elements<W.Paragraph>().Select(P => P.InnerText));
-                W.TableCell Mixed = Rows[0].Elements<W.TableCell>().ElementAt(1);
-                Assert.Equal("para", Mixed.Elements<W.Paragraph>().First().InnerText);
-                Assert.Single(Mixed.Elements<W.Table>());
-                Assert.Single(Mixed.Descendants<W.Drawing>());
-                Assert.Equal(W.NumberFormatValues.Decimal, TestFiles.ListLevel(Saved, Mixed.Elements<W.Paragraph>().Single(P => P.InnerText == "listed")).NumberingFormat.Val.Value);
-                W.TableCellProperties Shaded = Rows[1].Elements<W.TableCell>().First().TableCellProperties;
-                Assert.Equal("40", Shaded.TableCellWidth.Width.Value);
-                Assert.Equal(W.TableWidthUnitValues.Pct, Shaded.TableCellWidth.Type.Value);
-                Assert.Equal("FFFF00", Shaded.Shading.Fill.Value);
-                Assert.Equal(W.TableVerticalAlignmentValues.Bottom, Shaded.TableCellVerticalAlignment.Val.Value);
-
-                W.TableProperties Plain = Tables[1].GetFirstChild<W.TableProperties>();
+                W.TableProperties Plain = SharedTests.TableJobWritten(Saved);
                 Assert.Null(Plain.TableJustification);
                 Assert.Null(Plain.TableIndentation);
                 Assert.Null(Plain.TableCellMarginDefault);
@@ -258,23 +230,18 @@ namespace Norrivo.Tests
             using (var Saved = TestFiles.Open(TitleFile))
             {
                 W.SectionProperties Section = TestFiles.Body(Saved).GetFirstChild<W.SectionProperties>();
-                Assert.Equal(new[] { "First:first head", "Default:head" }, References(Saved, Section.Elements<W.HeaderReference>()));
-                Assert.Equal(new[] { "First:first foot", "Default:foot onefoot two" }, References(Saved, Section.Elements<W.FooterReference>()));
+                Assert.Equal(new[] { "First:first head", "Default:head" }, TestFiles.References(Saved, Section.Elements<W.HeaderReference>()));
+                Assert.Equal(new[] { "First:first foot", "Default:foot onefoot two" }, TestFiles.References(Saved, Section.Elements<W.FooterReference>()));
                 Assert.NotNull(Section.GetFirstChild<W.TitlePage>());
             }
             using (var Saved = TestFiles.Open(SixFile))
             {
                 W.SectionProperties Section = TestFiles.Body(Saved).GetFirstChild<W.SectionProperties>();
-                Assert.Equal(new[] { "Even:h even", "Default:h odd", "First:h title" }, References(Saved, Section.Elements<W.HeaderReference>()));
-                Assert.Equal(new[] { "Even:f even", "Default:f odd", "First:f title" }, References(Saved, Section.Elements<W.FooterReference>()));
+                Assert.Equal(new[] { "Even:h even", "Default:h odd", "First:h title" }, TestFiles.References(Saved, Section.Elements<W.HeaderReference>()));
+                Assert.Equal(new[] { "Even:f even", "Default:f odd", "First:f title" }, TestFiles.References(Saved, Section.Elements<W.FooterReference>()));
                 Assert.NotNull(Section.GetFirstChild<W.TitlePage>());
                 Assert.NotNull(Saved.MainDocumentPart.DocumentSettingsPart.Settings.GetFirstChild<W.EvenAndOddHeaders>());
             }
-        }
-
-        static string[] References(DocumentFormat.OpenXml.Packaging.WordprocessingDocument Saved, System.Collections.Generic.IEnumerable<W.HeaderFooterReferenceType> Refs)
-        {
-            return Refs.Select(R => R.Type.Value + ":" + Saved.MainDocumentPart.GetPartById(R.Id.Value).RootElement.InnerText).ToArray();
         }
 
         [Fact]

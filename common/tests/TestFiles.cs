@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -71,6 +72,14 @@ namespace Norrivo.Tests
             W.NumberingInstance Instance = Numbering.Elements<W.NumberingInstance>().Single(Item => Item.NumberID.Value == NumberId);
             int AbstractId = Instance.AbstractNumId.Val.Value;
             return Numbering.Elements<W.AbstractNum>().Single(Item => Item.AbstractNumberId.Value == AbstractId).GetFirstChild<W.Level>();
+        }
+
+        /// <summary>
+        /// Each header or footer reference as "Type:text of the part it points at", in order.
+        /// </summary>
+        public static string[] References(WordprocessingDocument Saved, IEnumerable<W.HeaderFooterReferenceType> Refs)
+        {
+            return Refs.Select(R => R.Type.Value + ":" + Saved.MainDocumentPart.GetPartById(R.Id.Value).RootElement.InnerText).ToArray();
         }
     }
 }
