@@ -854,12 +854,9 @@ namespace Norrivo
                 {
                     
                     Stop = new TabStop(){ Position = CurrentTab.Position };
-                    // Left is the default tab alignment and is left implicit. Other values are
-                    // cast across to the Open XML enum.
-                    if (CurrentTab.StopType != enumTabStops.Left)
-                    {
-                        Stop.Val = (TabStopValues)CurrentTab.StopType;
-                    }
+                    // The schema requires the value on every stop, Left included; the library's
+                    // enum is cast across to the Open XML one.
+                    Stop.Val = (TabStopValues)CurrentTab.StopType;
                     if (CurrentTab.LeaderChar != enumLeaderChar.None)
                     {
                         Stop.Leader = (TabStopLeaderCharValues)CurrentTab.LeaderChar;
@@ -1099,6 +1096,20 @@ namespace Norrivo
                 CurrentRunProperties.Append(new Color() { Val = SecondaryFormat.FontColour });
             }
 
+            // fontsize
+            if (CurrentRun.FontSize != 0)
+            {
+                // The complex-script size is set to the same half-point value, so right-to-left
+                // and complex scripts match the main size.
+                CurrentRunProperties.Append(new FontSize() { Val = (CurrentRun.FontSize * 2).ToString() });
+                CurrentRunProperties.Append(new FontSizeComplexScript() { Val = (CurrentRun.FontSize * 2).ToString() });
+            }
+            else if (SecondaryFormat.FontSize != 0 && CurrentRun.FontSize == 0)
+            {
+                CurrentRunProperties.Append(new FontSize() { Val = (SecondaryFormat.FontSize * 2).ToString() });
+                CurrentRunProperties.Append(new FontSizeComplexScript() { Val = (SecondaryFormat.FontSize * 2).ToString() });
+            }
+
             // highlight
             if (CurrentRun.HighLight != HighlightColorValues.None)
             {
@@ -1116,20 +1127,6 @@ namespace Norrivo
                     Underlined.Color = CurrentRun.UnderLineColour;
                 }
                 CurrentRunProperties.Append(Underlined);
-            }
-
-            // fontsize
-            if (CurrentRun.FontSize != 0)
-            {
-                // The complex-script size is set to the same half-point value, so right-to-left
-                // and complex scripts match the main size.
-                CurrentRunProperties.Append(new FontSize() { Val = (CurrentRun.FontSize * 2).ToString() });
-                CurrentRunProperties.Append(new FontSizeComplexScript() { Val = (CurrentRun.FontSize * 2).ToString() });
-            }
-            else if (SecondaryFormat.FontSize != 0 && CurrentRun.FontSize == 0)
-            {
-                CurrentRunProperties.Append(new FontSize() { Val = (SecondaryFormat.FontSize * 2).ToString() });
-                CurrentRunProperties.Append(new FontSizeComplexScript() { Val = (SecondaryFormat.FontSize * 2).ToString() });
             }
 
             // font RightToLeftText
@@ -1688,18 +1685,15 @@ namespace Norrivo
                                     SaveNumberedListFormat(CurrentContent.NumberedList);
                                     foreach (Paragraph CurrentParagraph in CurrentContent.NumberedList.listOfParagraphs)
                                     {
-                                        dummyPara = CreateWordParagraph(CurrentParagraph);
-                                        // CreateWordParagraph always prepends its properties, so
-                                        // the first child is the ParagraphProperties. The
-                                        // numbering is added after the other properties here,
-                                        // rather than through w_numPr.
-                                        ParagraphProperties p = (ParagraphProperties)dummyPara.FirstChild;
-
-                                        p.Append(new NumberingProperties(
+                                        // As in the body, the numbering goes through w_numPr, so
+                                        // AddFormatting puts it in its place in the properties.
+                                        w_numPr = new NumberingProperties(
                                             new NumberingLevelReference() { Val = 0 },
-                                            new NumberingId() { Val = CurrentContent.NumberedList.LevelId + 1 }));
+                                            new NumberingId() { Val = CurrentContent.NumberedList.LevelId + 1 });
+                                        dummyPara = CreateWordParagraph(CurrentParagraph);
                                         wordCell.Append(dummyPara);
                                     }
+                                    w_numPr = null;
                                 
                                     break;
                                 case enumCellContentType.Table:
@@ -1927,8 +1921,11 @@ namespace Norrivo
                 bitmap = new System.Drawing.Bitmap(memstream);
             }
 
-            // set height and width of image
-            ThisImage.SetHeightAndWidth((long)(bitmap.Height / bitmap.VerticalResolution * 914400), (long)(bitmap.Width / bitmap.HorizontalResolution * 914400));
+            // set height and width of image. A picture that states no resolution reports 0 under
+            // libgdiplus, where Windows' GDI+ takes 96 dpi; 96 is taken here too.
+            float VerticalResolution = bitmap.VerticalResolution == 0 ? 96 : bitmap.VerticalResolution;
+            float HorizontalResolution = bitmap.HorizontalResolution == 0 ? 96 : bitmap.HorizontalResolution;
+            ThisImage.SetHeightAndWidth((long)(bitmap.Height / VerticalResolution * 914400), (long)(bitmap.Width / HorizontalResolution * 914400));
 
 
             // The full original bytes are written. The Bitmap is only used to measure the image.
@@ -2058,17 +2055,15 @@ namespace Norrivo
                         ThisDocument.SaveNumberedListFormat(CurrentContent.NumberedList);
                         foreach (Paragraph CurrentParagraph in CurrentContent.NumberedList.listOfParagraphs)
                         {
-                            dummyPara = ThisDocument.CreateWordParagraph(CurrentParagraph);
-                            // The properties are the first child because CreateWordParagraph
-                            // prepends them. The numbering reference is added per paragraph, as in
-                            // table cells.
-                            ParagraphProperties p = (ParagraphProperties)dummyPara.FirstChild;
-
-                            p.Append(new NumberingProperties(
+                            // The numbering reference goes through w_numPr, as in the body and in
+                            // table cells, so AddFormatting puts it in its place.
+                            ThisDocument.w_numPr = new NumberingProperties(
                                 new NumberingLevelReference() { Val = 0 },
-                                new NumberingId() { Val = CurrentContent.NumberedList.LevelId + 1 }));
+                                new NumberingId() { Val = CurrentContent.NumberedList.LevelId + 1 });
+                            dummyPara = ThisDocument.CreateWordParagraph(CurrentParagraph);
                             XmlHeaderOrFooter.Append(dummyPara);
                         }
+                        ThisDocument.w_numPr = null;
                         break;
 
                     default:

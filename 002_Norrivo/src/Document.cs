@@ -836,8 +836,8 @@ namespace Norrivo
           (OpenXmlElement) pageBreakBefore
         });
       }
-      // w_numPr is shared state set by Append while a list is being written. It is appended by
-      // reference, so every list paragraph receives this same element.
+      // w_numPr is shared state set while a list is being written, in the body, a cell, a header
+      // or a footer. It is appended by reference, so every list paragraph receives this same element.
       if (this.w_numPr != null)
         ThisElement.Append(new OpenXmlElement[1]
         {
@@ -1084,6 +1084,37 @@ namespace Norrivo
           (OpenXmlElement) color
         });
       }
+      if ((double) CurrentRun.FontSize != 0.0)
+      {
+        FontSize fontSize = new FontSize();
+        fontSize.Val = (StringValue) ((double) CurrentRun.FontSize * 2.0).ToString();
+        CurrentRunProperties.Append(new OpenXmlElement[1]
+        {
+          (OpenXmlElement) fontSize
+        });
+        FontSizeComplexScript fontSizeComplexScript = new FontSizeComplexScript();
+        fontSizeComplexScript.Val = (StringValue) ((double) CurrentRun.FontSize * 2.0).ToString();
+        CurrentRunProperties.Append(new OpenXmlElement[1]
+        {
+          (OpenXmlElement) fontSizeComplexScript
+        });
+      }
+      else if ((double) SecondaryFormat.FontSize != 0.0 && (double) CurrentRun.FontSize == 0.0)
+      {
+        // Paragraph size is only used when the run has none of its own.
+        FontSize fontSize = new FontSize();
+        fontSize.Val = (StringValue) ((double) SecondaryFormat.FontSize * 2.0).ToString();
+        CurrentRunProperties.Append(new OpenXmlElement[1]
+        {
+          (OpenXmlElement) fontSize
+        });
+        FontSizeComplexScript fontSizeComplexScript = new FontSizeComplexScript();
+        fontSizeComplexScript.Val = (StringValue) ((double) SecondaryFormat.FontSize * 2.0).ToString();
+        CurrentRunProperties.Append(new OpenXmlElement[1]
+        {
+          (OpenXmlElement) fontSizeComplexScript
+        });
+      }
       if (CurrentRun.HighLight != HighlightColorValues.None)
       {
         Highlight highlight = new Highlight();
@@ -1102,39 +1133,6 @@ namespace Norrivo
         CurrentRunProperties.Append(new OpenXmlElement[1]
         {
           (OpenXmlElement) underline
-        });
-      }
-      if ((double) CurrentRun.FontSize != 0.0)
-      {
-        FontSize fontSize = new FontSize();
-        fontSize.Val = (StringValue) ((double) CurrentRun.FontSize * 2.0).ToString();
-        CurrentRunProperties.Append(new OpenXmlElement[1]
-        {
-          (OpenXmlElement) fontSize
-        });
-        FontSizeComplexScript fontSizeComplexScript = new FontSizeComplexScript();
-        fontSizeComplexScript.Val = (StringValue) ((double) CurrentRun.FontSize * 2.0).ToString();
-        CurrentRunProperties.Append(new OpenXmlElement[1]
-        {
-          (OpenXmlElement) fontSizeComplexScript
-        });
-      }
-      else
-      {
-        // Paragraph size is only used when the run has none of its own.
-        if ((double) SecondaryFormat.FontSize == 0.0 || (double) CurrentRun.FontSize != 0.0)
-          return;
-        FontSize fontSize = new FontSize();
-        fontSize.Val = (StringValue) ((double) SecondaryFormat.FontSize * 2.0).ToString();
-        CurrentRunProperties.Append(new OpenXmlElement[1]
-        {
-          (OpenXmlElement) fontSize
-        });
-        FontSizeComplexScript fontSizeComplexScript = new FontSizeComplexScript();
-        fontSizeComplexScript.Val = (StringValue) ((double) SecondaryFormat.FontSize * 2.0).ToString();
-        CurrentRunProperties.Append(new OpenXmlElement[1]
-        {
-          (OpenXmlElement) fontSizeComplexScript
         });
       }
     }
@@ -1686,30 +1684,26 @@ namespace Norrivo
                   this.SaveNumberedListFormat(content.NumberedList);
                   foreach (Paragraph listOfParagraph in content.NumberedList.listOfParagraphs)
                   {
-                    DocumentFormat.OpenXml.Wordprocessing.Paragraph listParagraph = this.CreateWordParagraph(listOfParagraph, UniqueId);
-                    // The paragraph properties are always the first child here, because
-                    // CreateWordParagraph prepends them. Numbering is added directly here rather
-                    // than through w_numPr.
-                    ParagraphProperties childElement = (ParagraphProperties) listParagraph.FirstChild;
-                    childElement.Append(new OpenXmlElement[1]
+                    // As in the body, the numbering goes through w_numPr, so AddFormatting puts
+                    // it in its place in the paragraph properties.
+                    this.w_numPr = new NumberingProperties(new OpenXmlElement[2]
                     {
-                      (OpenXmlElement) new NumberingProperties(new OpenXmlElement[2]
+                      (OpenXmlElement) new NumberingLevelReference()
                       {
-                        (OpenXmlElement) new NumberingLevelReference()
-                        {
-                          Val = (Int32Value) 0
-                        },
-                        (OpenXmlElement) new NumberingId()
-                        {
-                          Val = (Int32Value) (content.NumberedList.LevelId + 1)
-                        }
-                      })
+                        Val = (Int32Value) 0
+                      },
+                      (OpenXmlElement) new NumberingId()
+                      {
+                        Val = (Int32Value) (content.NumberedList.LevelId + 1)
+                      }
                     });
+                    DocumentFormat.OpenXml.Wordprocessing.Paragraph listParagraph = this.CreateWordParagraph(listOfParagraph, UniqueId);
                     tableCell.Append(new OpenXmlElement[1]
                     {
                       (OpenXmlElement) listParagraph
                     });
                   }
+                  this.w_numPr = (NumberingProperties) null;
                   continue;
                 case enumCellContentType.Table:
                   // The nested table builds its own merge map, so this table's map is put back
@@ -1941,8 +1935,11 @@ namespace Norrivo
         Bitmap = new System.Drawing.Bitmap((Stream) memoryStream);
       }
       // Size in EMUs is pixels divided by DPI times 914400. Example: 960 px at 96 DPI gives
-      // 9144000, which is 10 inches.
-      ThisImage.ReservedH((long) ((float) Bitmap.Height / Bitmap.VerticalResolution * 914400f), (long) ((float) Bitmap.Width / Bitmap.HorizontalResolution * 914400f));
+      // 9144000, which is 10 inches. A picture that states no resolution reports 0 under
+      // libgdiplus, where Windows' GDI+ takes 96 DPI; 96 is taken here too.
+      float verticalResolution = (double) Bitmap.VerticalResolution == 0.0 ? 96f : Bitmap.VerticalResolution;
+      float horizontalResolution = (double) Bitmap.HorizontalResolution == 0.0 ? 96f : Bitmap.HorizontalResolution;
+      ThisImage.ReservedH((long) ((float) Bitmap.Height / verticalResolution * 914400f), (long) ((float) Bitmap.Width / horizontalResolution * 914400f));
       using (BinaryWriter binaryWriter = new BinaryWriter(this.imagePart.GetStream()))
       {
         binaryWriter.Write(numArray);
@@ -2028,25 +2025,23 @@ namespace Norrivo
             ThisDocument.SaveNumberedListFormat(content.NumberedList);
             foreach (Paragraph listOfParagraph in content.NumberedList.listOfParagraphs)
             {
-              DocumentFormat.OpenXml.Wordprocessing.Paragraph listParagraph = ThisDocument.CreateWordParagraph(listOfParagraph, HeaderOrFooter.UniqueId);
-              ParagraphProperties paragraphProperties = (ParagraphProperties) listParagraph.FirstChild;
               NumberingLevelReference levelReference = new NumberingLevelReference();
               levelReference.Val = (Int32Value) 0;
               NumberingId numberingId = new NumberingId();
               numberingId.Val = (Int32Value) (content.NumberedList.LevelId + 1);
-              paragraphProperties.Append(new OpenXmlElement[1]
+              // Through w_numPr, as in the body, so AddFormatting puts the numbering in its place.
+              ThisDocument.w_numPr = new NumberingProperties(new OpenXmlElement[2]
               {
-                (OpenXmlElement) new NumberingProperties(new OpenXmlElement[2]
-                {
-                  (OpenXmlElement) levelReference,
-                  (OpenXmlElement) numberingId
-                })
+                (OpenXmlElement) levelReference,
+                (OpenXmlElement) numberingId
               });
+              DocumentFormat.OpenXml.Wordprocessing.Paragraph listParagraph = ThisDocument.CreateWordParagraph(listOfParagraph, HeaderOrFooter.UniqueId);
               XmlHeaderOrFooter.Append(new OpenXmlElement[1]
               {
                 (OpenXmlElement) listParagraph
               });
             }
+            ThisDocument.w_numPr = (NumberingProperties) null;
             continue;
           case enumHeaderFooterContentType.Table:
             DocumentFormat.OpenXml.Wordprocessing.Table table = ThisDocument.CreateWordTable(content.Table, HeaderOrFooter.UniqueId);

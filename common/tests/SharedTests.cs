@@ -1,5 +1,8 @@
 using System;
+using System.Drawing.Imaging;
 using System.Linq;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Validation;
 using Xunit;
 using W = DocumentFormat.OpenXml.Wordprocessing;
 
@@ -205,6 +208,34 @@ namespace Norrivo.Tests
             {
                 Assert.Equal(new[] { "File Not found at " + Missing, "File Not found at " + Missing }, TestFiles.Body(Saved).Descendants<W.Text>().Select(T => T.Text));
                 Assert.Empty(Saved.MainDocumentPart.ImageParts);
+            }
+        }
+
+        [Fact]
+        public void Document_WithASizedUnderlinedRun_ListsInACellAndAFooter_AndAJpeg_PassesTheValidator()
+        {
+            Paragraph Sized = new Paragraph(new Run("sized") { UnderLine = true, HighLight = W.HighlightColorValues.Yellow, FontSize = 12 });
+#if NORRIVO_001
+            Sized.AddTabStop(720);
+#endif
+            NumberedList CellList = new NumberedList('-');
+            CellList.Append("in cell");
+            Table Grid = new Table(1, 1);
+            Grid[0][0].Append(CellList);
+            NumberedList FooterList = new NumberedList('-');
+            FooterList.Append("in footer");
+            string FileName = TestFiles.NewPath();
+            using (Document Doc = new Document(FileName))
+            {
+                Doc.Append(new Header(new Paragraph("head")), new Footer(FooterList));
+                // System.Drawing writes a JPEG that states no resolution, which is taken as 96 dpi.
+                Doc.Append(Sized, Grid, new Paragraph(new Image(TestFiles.Picture(40, 20, ImageFormat.Jpeg))));
+            }
+            using (var Saved = TestFiles.Open(FileName))
+            {
+                Assert.Equal("", string.Join("\n", new OpenXmlValidator(FileFormatVersions.Microsoft365).Validate(Saved).Select(E => E.Path.XPath + ": " + E.Description)));
+                DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent Size = TestFiles.Body(Saved).Descendants<W.Drawing>().Single().Inline.Extent;
+                Assert.Equal("381000x190500", Size.Cx.Value + "x" + Size.Cy.Value);
             }
         }
 

@@ -36,9 +36,10 @@ namespace Norrivo.Tests
         }
 
         /// <summary>
-        /// A PNG of the given size in pixels at 96 dpi, so one pixel is 9525 EMUs.
+        /// A PNG of the given size in pixels at 96 dpi, so one pixel is 9525 EMUs; a JPEG when asked,
+        /// which System.Drawing writes without a resolution.
         /// </summary>
-        public static byte[] Picture(int Width, int Height)
+        public static byte[] Picture(int Width, int Height, ImageFormat Format = null)
         {
             using (Bitmap Drawn = new Bitmap(Width, Height))
             using (MemoryStream Stream = new MemoryStream())
@@ -49,7 +50,7 @@ namespace Norrivo.Tests
                     Canvas.Clear(Color.SteelBlue);
                     Canvas.FillEllipse(Brushes.Gold, 0, 0, Width, Height);
                 }
-                Drawn.Save(Stream, ImageFormat.Png);
+                Drawn.Save(Stream, Format ?? ImageFormat.Png);
                 return Stream.ToArray();
             }
         }
