@@ -839,8 +839,9 @@ namespace Norrivo
                 }
             }
 
-            // Numbering comes from the list being appended, not from the paragraph model.
-            if (w_numPr != null)
+            // Numbering comes from the list being appended, not from the paragraph model, and
+            // belongs to the list paragraph alone, never to a style saved on the way.
+            if (w_numPr != null && ThisPar != null)
             {
                 ThisElement.Append(w_numPr);
             }

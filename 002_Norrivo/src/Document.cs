@@ -837,8 +837,8 @@ namespace Norrivo
         });
       }
       // w_numPr is shared state set while a list is being written, in the body, a cell, a header
-      // or a footer. It is appended by reference, so every list paragraph receives this same element.
-      if (this.w_numPr != null)
+      // or a footer. It goes to the list paragraph only, never to a style saved on the way.
+      if (this.w_numPr != null && paragraph != null)
         ThisElement.Append(new OpenXmlElement[1]
         {
           (OpenXmlElement) this.w_numPr

@@ -49,7 +49,8 @@ namespace Norrivo.Tests
             {
                 NumberedList Steps = new NumberedList(enumDocumentListType.UpperRoman, 3) { LeftIndent = 800, RightIndent = 400, Hanging = 300, SpacingBefore = 60, SpacingAfter = 80 };
                 Steps.Append("one", "two");
-                Steps.Append(new Paragraph("three"));
+                // Styles not saved beforehand: saved on the way, without the list's numbering.
+                Steps.Append(new Paragraph("three") { Style = new Style("BodyItem") { Italics = true } });
                 NumberedList Bullets = new NumberedList('o', "Courier New");
                 Bullets.Append("dot");
                 NumberedList CellList = new NumberedList(enumDocumentListType.LowerLetter);
@@ -57,7 +58,7 @@ namespace Norrivo.Tests
                 Table Grid = new Table(1, 1);
                 Grid[0][0].Append(CellList);
                 NumberedList HeaderList = new NumberedList('-');
-                HeaderList.Append("in header");
+                HeaderList.Append(new Paragraph("in header") { Style = new Style("HeaderItem") { Italics = true } });
 
                 Doc.Append(new Header(HeaderList), new Footer(new Paragraph("foot")));
                 Doc.Append(Steps, Bullets, Grid);
@@ -84,6 +85,9 @@ namespace Norrivo.Tests
 
                 W.Paragraph InHeader = Saved.MainDocumentPart.HeaderParts.Single().Header.Elements<W.Paragraph>().Single();
                 Assert.Equal("-", TestFiles.ListLevel(Saved, InHeader).LevelText.Val.Value);
+                Assert.NotNull(Body[2].ParagraphProperties.ParagraphStyleId);
+                Assert.NotNull(InHeader.ParagraphProperties.ParagraphStyleId);
+                Assert.Empty(Saved.MainDocumentPart.StyleDefinitionsPart.Styles.Descendants<W.NumberingProperties>());
                 Assert.Equal("foot", Saved.MainDocumentPart.FooterParts.Single().Footer.InnerText);
             }
         }
