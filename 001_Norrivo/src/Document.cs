@@ -139,10 +139,9 @@ namespace Norrivo
         /// </summary>
         private const double CMtoEmus = 360000;
         /// <summary>
-        /// 1 pt = 12700 EMUs in DrawingML. The value written here is 1270, so pointsToEMUs(1)
-        /// returns 1270.
+        /// 1 pt = 12700 EMUs in DrawingML, so pointsToEMUs(1) returns 12700.
         /// </summary>
-        private const double PointToEmus = 1270;
+        private const double PointToEmus = 12700;
         private const double InchToEmus = 914400;
 
         #endregion
@@ -768,7 +767,8 @@ namespace Norrivo
                                 // sets the output size that the drawing uses.
                                 SaveImage(img);
 
-                                CurrentRun = new DocumentFormat.OpenXml.Wordprocessing.Run(CreateDrawing(img));
+                                // A picture that could not be read is written as its message.
+                                CurrentRun = new DocumentFormat.OpenXml.Wordprocessing.Run(img.Errors ? (OpenXmlElement)new Text(img.ErrorMessage) : CreateDrawing(img));
                                 CurrentWordParagraph.Append(CurrentRun);
                             }
                             break;
@@ -1149,23 +1149,23 @@ namespace Norrivo
             GetNextId();
             UInt32 nextId = (UInt32)IdCount;
             DW.EffectExtent effExtent = new DW.EffectExtent();
-            // With a border, each edge grows by ten times the converted border width. A 1 pt
-            // border gives 1270 × 10 = 12700 on every edge.
+            // With a border, each edge grows by the border width. A 1 pt border gives 12700 on
+            // every edge.
             if (img.BorderColour != "")
             {
-                effExtent.TopEdge = (long)(pointsToEMUs(img.BorderWidth) * 10);
-                effExtent.LeftEdge = (long)(pointsToEMUs(img.BorderWidth) * 10);
-                effExtent.BottomEdge = (long)(pointsToEMUs(img.BorderWidth) * 10);
-                effExtent.RightEdge = (long)(pointsToEMUs(img.BorderWidth) * 10);
+                effExtent.TopEdge = (long)pointsToEMUs(img.BorderWidth);
+                effExtent.LeftEdge = (long)pointsToEMUs(img.BorderWidth);
+                effExtent.BottomEdge = (long)pointsToEMUs(img.BorderWidth);
+                effExtent.RightEdge = (long)pointsToEMUs(img.BorderWidth);
             }
             else
             {
                 // Without a border, fixed small extents are used: 0 at top and left, 1270 at the
-                // bottom and 635 at the right (0.5 rounded up).
+                // bottom and 635 at the right.
                 effExtent.TopEdge = (long)pointsToEMUs(0);
                 effExtent.LeftEdge = (long)pointsToEMUs(0);
-                effExtent.BottomEdge = (long)pointsToEMUs(1);
-                effExtent.RightEdge = (long)pointsToEMUs(0.5);
+                effExtent.BottomEdge = (long)pointsToEMUs(0.1);
+                effExtent.RightEdge = (long)pointsToEMUs(0.05);
             }
 
             
@@ -1202,15 +1202,15 @@ namespace Norrivo
                         new D.AdjustValueList()) { Preset = D.ShapeTypeValues.Rectangle }));
 
 
-            // The outline width uses the same ×10 scaling as the effect extent, so the border fits
-            // inside the extra space reserved there.
+            // The outline width is the same as the effect extent, so the border fits inside the
+            // extra space reserved there.
             if (img.BorderColour != "")
             {
                 // border stuff
                 HexBinaryValue hv = new HexBinaryValue(img.BorderColour);
 
                 thePicture.ShapeProperties.Append(new D.Outline(new D.SolidFill(new D.RgbColorModelHex() { Val = hv }))
-                { Width = (pointsToEMUs(img.BorderWidth) * 10) });
+                { Width = pointsToEMUs(img.BorderWidth) });
             }
 
             return thePicture;
@@ -1491,15 +1491,19 @@ namespace Norrivo
 
             // Specifiy table grid.  Store width of each grid element w_TableGrid
             TableGrid tableGrid = new TableGrid();
-            int totColSize = 0, i;
+            int totColSize = 0, unsetColumns = 0, i;
             for (i = 0; i < ThisTable.Columns.Count; i++)
             {
                 totColSize += ThisTable.Columns[i].Width;
+                if (ThisTable.Columns[i].Width == 0)
+                {
+                    unsetColumns++;
+                }
             }
             // Width given to each zero-width column: the page width minus the sum of the set
-            // widths, divided by the number of all columns and rounded down. For example, page
-            // 12240 with columns 3000, 0, 0 gives floor(9240 / 3) = 3080.
-            double remainingSpace = Math.Floor(((double)(uint)PageWidth - (double)totColSize) / ThisTable.Columns.Count);
+            // widths, divided by the number of zero-width columns and rounded down. For example,
+            // page 12240 with columns 3000, 0, 0 gives floor(9240 / 2) = 4620.
+            double remainingSpace = Math.Floor(((double)(uint)PageWidth - (double)totColSize) / unsetColumns);
             foreach (var col in ThisTable.Columns)
             {
                 if (col.Width == 0)
@@ -1647,10 +1651,10 @@ namespace Norrivo
                                     {
                                         Image img = CurrentContent.Image;
                                         DocumentFormat.OpenXml.Wordprocessing.Run currentRun = null;
-                                        // An image without an id has not been stored yet, so its
-                                        // part is created here. One that already has an id reuses
-                                        // the existing relationship.
-                                        if (img.ImageId == null || img.ImageId == "")
+                                        // An image that the current owner (main part, or the header
+                                        // or footer being built) holds no part for yet is stored
+                                        // here. One that it holds reuses the existing relationship.
+                                        if (img.ImageId == null || img.ImageId == "" || !(currentHeaderOrFooterPart ?? mainPart).TryGetPartById(img.ImageId, out _))
                                         {
 
                                             SaveImage(img);
@@ -1858,10 +1862,11 @@ namespace Norrivo
             {
                 foreach (var part in currentHeaderOrFooterPart.Parts)
                 {
-                    // If the owner already has a relationship with this id, the existing imagePart
-                    // field is written to instead of a new part being added.
+                    // If the owner already has a relationship with this id, that part is written to
+                    // again instead of a new part being added.
                     if (part.RelationshipId == currentImageId)
                     {
+                        imagePart = (ImagePart)part.OpenXmlPart;
                         addImagePart = false;
                         break;
                     }
@@ -1878,6 +1883,7 @@ namespace Norrivo
                 {
                     if (part.RelationshipId == currentImageId)
                     {
+                        imagePart = (ImagePart)part.OpenXmlPart;
                         addImagePart = false;
                         break;
                     }
@@ -1901,6 +1907,8 @@ namespace Norrivo
                         byteArray = new byte[fs.Length];
                         fs.Read(byteArray, 0, byteArray.Length);
 
+                        // Rewound, so that the Bitmap reads the picture from its start.
+                        fs.Position = 0;
                         bitmap = new System.Drawing.Bitmap(fs);
                     }
                 }
@@ -1919,6 +1927,7 @@ namespace Norrivo
                 memstream = new MemoryStream(ThisImage.ImageArray);
                 byteArray = new byte[ThisImage.ImageArray.Length];
                 memstream.Read(byteArray, 0, ThisImage.ImageArray.Length);
+                memstream.Position = 0;
                 bitmap = new System.Drawing.Bitmap(memstream);
             }
 
@@ -1927,6 +1936,7 @@ namespace Norrivo
             float VerticalResolution = bitmap.VerticalResolution == 0 ? 96 : bitmap.VerticalResolution;
             float HorizontalResolution = bitmap.HorizontalResolution == 0 ? 96 : bitmap.HorizontalResolution;
             ThisImage.SetHeightAndWidth((long)(bitmap.Height / VerticalResolution * 914400), (long)(bitmap.Width / HorizontalResolution * 914400));
+            bitmap.Dispose();
 
 
             // The full original bytes are written. The Bitmap is only used to measure the image.

@@ -52,7 +52,7 @@ namespace Norrivo
         public enumTableWidthUnit WidthType = enumTableWidthUnit.Pct;
         public double Width = 0;
         public int LeftIndentation = 0;
-        public enumTableWidthUnit LeftIndentationUnits = enumTableWidthUnit.Pct;
+        public enumTableWidthUnit LeftIndentationUnits = enumTableWidthUnit.Dxa;
         /// <summary>
         /// A value of -1 means the margin is not set; any value of 0 or more is used with its
         /// matching Units field.

@@ -300,7 +300,7 @@ namespace Norrivo.Tests
         public void Job11_Units_ConvertToTwipsEmusAndHex()
         {
             Assert.Equal(new[] { 210, 720, 1440 }, new[] { Document.pointsToDxa(10.5), Document.inchsToDxa(0.5), Document.cmsToDxa(2.54) });
-            Assert.Equal(new[] { 1270, 914400, 914400 }, new[] { Document.pointsToEMUs(1), Document.inchsToEMUs(1), Document.cmsToEMUs(2.54) });
+            Assert.Equal(new[] { 12700, 914400, 914400 }, new[] { Document.pointsToEMUs(1), Document.inchsToEMUs(1), Document.cmsToEMUs(2.54) });
 
             string FileName = TestFiles.NewPath();
             using (Document Doc = new Document(FileName))

@@ -25,7 +25,7 @@ namespace Norrivo
     private const double PointToDxa = 20.0;
     private const double InchToDxa = 1440.0;
     private const double CMtoEmus = 360000.0;
-    private const double PointToEmus = 1270.0;
+    private const double PointToEmus = 12700.0;
     private const double InchToEmus = 914400.0;
     private const string ID = "tId";
     private const string UNIQUEID = "document";
@@ -303,9 +303,7 @@ namespace Norrivo
       {
         flag = true;
         this.headerPartFirstPage = this.mainPart.AddNewPart<HeaderPart>(nextId1);
-        // The part is fetched back by position 0, which only matches the part just added when no
-        // header exists yet.
-        HeaderPart part = this.document.MainDocumentPart.HeaderParts.ElementAt<HeaderPart>(0);
+        HeaderPart part = this.headerPartFirstPage;
         this.currentHeaderOrFooterPart = (OpenXmlPart) part;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
         this.AddHeaderFooterContent((BaseHeaderFooter) ThisHeader, (OpenXmlPartRootElement) part.Header, this);
@@ -315,7 +313,7 @@ namespace Norrivo
         flag = true;
         this.footerPartFirstPage = this.mainPart.AddNewPart<FooterPart>(nextId2);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartFirstPage;
-        FooterPart part = this.document.MainDocumentPart.FooterParts.ElementAt<FooterPart>(0);
+        FooterPart part = this.footerPartFirstPage;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
         this.AddHeaderFooterContent((BaseHeaderFooter) ThisFooter, (OpenXmlPartRootElement) part.Footer, this);
       }
@@ -406,17 +404,13 @@ namespace Norrivo
       string nextId2 = Document.GetNextId();
       string nextId3 = Document.GetNextId();
       string nextId4 = Document.GetNextId();
-      int num1 = 0;
-      int num2 = 0;
       this.wtitlePg = (TitlePage) null;
       if (FirstPageHeader != null)
       {
         flag = true;
         this.headerPartFirstPage = this.mainPart.AddNewPart<HeaderPart>(nextId1);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartFirstPage;
-        // The counters index parts in the order they were added, so this assumes no headers or
-        // footers were appended before this call.
-        HeaderPart part = this.document.MainDocumentPart.HeaderParts.ElementAt<HeaderPart>(num1++);
+        HeaderPart part = this.headerPartFirstPage;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
         this.AddHeaderFooterContent((BaseHeaderFooter) FirstPageHeader, (OpenXmlPartRootElement) part.Header, this);
       }
@@ -425,7 +419,7 @@ namespace Norrivo
         flag = true;
         this.headerPartEvenPages = this.mainPart.AddNewPart<HeaderPart>(nextId2);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartEvenPages;
-        HeaderPart part = this.document.MainDocumentPart.HeaderParts.ElementAt<HeaderPart>(num1++);
+        HeaderPart part = this.headerPartEvenPages;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
         this.AddHeaderFooterContent((BaseHeaderFooter) EvenPagesHeader, (OpenXmlPartRootElement) part.Header, this);
       }
@@ -434,7 +428,7 @@ namespace Norrivo
         flag = true;
         this.footerPartFirstPage = this.mainPart.AddNewPart<FooterPart>(nextId3);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartFirstPage;
-        FooterPart part = this.document.MainDocumentPart.FooterParts.ElementAt<FooterPart>(num2++);
+        FooterPart part = this.footerPartFirstPage;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
         this.AddHeaderFooterContent((BaseHeaderFooter) FirstPageFooter, (OpenXmlPartRootElement) part.Footer, this);
       }
@@ -443,7 +437,7 @@ namespace Norrivo
         flag = true;
         this.footerPartEvenPages = this.mainPart.AddNewPart<FooterPart>(nextId4);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartEvenPages;
-        FooterPart part = this.document.MainDocumentPart.FooterParts.ElementAt<FooterPart>(num2++);
+        FooterPart part = this.footerPartEvenPages;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
         this.AddHeaderFooterContent((BaseHeaderFooter) EvenPagesFooter, (OpenXmlPartRootElement) part.Footer, this);
       }
@@ -490,9 +484,11 @@ namespace Norrivo
           (OpenXmlElement) footerReference
         });
       }
-      // Only the first page flag is set here. Even pages are never enabled in settings, so the
-      // even header is written as the default reference.
-      this.wtitlePg = new TitlePage();
+      // Only the first page flag is set here, and only with a first page header or footer. Even
+      // pages are never enabled in settings, so the even header is written as the default
+      // reference.
+      if (FirstPageHeader != null || FirstPageFooter != null)
+        this.wtitlePg = new TitlePage();
     }
 
     public void Append(Header FirstPageHeader, Header EvenPagesHeader, Header OddPagesHeader, Footer FirstPageFooter, Footer EvenPagesFooter, Footer OddPagesFooter)
@@ -504,8 +500,6 @@ namespace Norrivo
       string nextId4 = Document.GetNextId();
       string nextId5 = Document.GetNextId();
       string nextId6 = Document.GetNextId();
-      int num1 = 0;
-      int num2 = 0;
       this.wtitlePg = (TitlePage) null;
       this.w_evenAndOddHeaders = (EvenAndOddHeaders) null;
       if (FirstPageHeader != null)
@@ -513,7 +507,7 @@ namespace Norrivo
         flag = true;
         this.headerPartFirstPage = this.mainPart.AddNewPart<HeaderPart>(nextId1);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartFirstPage;
-        HeaderPart part = this.document.MainDocumentPart.HeaderParts.ElementAt<HeaderPart>(num1++);
+        HeaderPart part = this.headerPartFirstPage;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
         this.AddHeaderFooterContent((BaseHeaderFooter) FirstPageHeader, (OpenXmlPartRootElement) part.Header, this);
       }
@@ -522,7 +516,7 @@ namespace Norrivo
         flag = true;
         this.headerPartEvenPages = this.mainPart.AddNewPart<HeaderPart>(nextId2);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartEvenPages;
-        HeaderPart part = this.document.MainDocumentPart.HeaderParts.ElementAt<HeaderPart>(num1++);
+        HeaderPart part = this.headerPartEvenPages;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
         this.AddHeaderFooterContent((BaseHeaderFooter) EvenPagesHeader, (OpenXmlPartRootElement) part.Header, this);
       }
@@ -531,7 +525,7 @@ namespace Norrivo
         flag = true;
         this.headerPartOddPages = this.mainPart.AddNewPart<HeaderPart>(nextId3);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartOddPages;
-        HeaderPart part = this.document.MainDocumentPart.HeaderParts.ElementAt<HeaderPart>(num1++);
+        HeaderPart part = this.headerPartOddPages;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
         this.AddHeaderFooterContent((BaseHeaderFooter) OddPagesHeader, (OpenXmlPartRootElement) part.Header, this);
       }
@@ -540,7 +534,7 @@ namespace Norrivo
         flag = true;
         this.footerPartFirstPage = this.mainPart.AddNewPart<FooterPart>(nextId4);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartFirstPage;
-        FooterPart part = this.document.MainDocumentPart.FooterParts.ElementAt<FooterPart>(num2++);
+        FooterPart part = this.footerPartFirstPage;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
         this.AddHeaderFooterContent((BaseHeaderFooter) FirstPageFooter, (OpenXmlPartRootElement) part.Footer, this);
       }
@@ -549,7 +543,7 @@ namespace Norrivo
         flag = true;
         this.footerPartEvenPages = this.mainPart.AddNewPart<FooterPart>(nextId5);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartEvenPages;
-        FooterPart part = this.document.MainDocumentPart.FooterParts.ElementAt<FooterPart>(num2++);
+        FooterPart part = this.footerPartEvenPages;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
         this.AddHeaderFooterContent((BaseHeaderFooter) EvenPagesFooter, (OpenXmlPartRootElement) part.Footer, this);
       }
@@ -558,15 +552,16 @@ namespace Norrivo
         flag = true;
         this.footerPartOddPages = this.mainPart.AddNewPart<FooterPart>(nextId6);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartOddPages;
-        FooterPart part = this.document.MainDocumentPart.FooterParts.ElementAt<FooterPart>(num2++);
+        FooterPart part = this.footerPartOddPages;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
         this.AddHeaderFooterContent((BaseHeaderFooter) OddPagesFooter, (OpenXmlPartRootElement) part.Footer, this);
       }
       this.currentHeaderOrFooterPart = (OpenXmlPart) null;
       if (!flag)
         return;
-      // Even, default and first references are all written here, and enabling both title page and
-      // even/odd headers makes every reference type take effect.
+      // Even, default and first references are written for the parts given. The title page and
+      // even/odd flags are set only with a first page or even page part, so that a missing one
+      // does not blank those pages.
       if (EvenPagesHeader != null)
       {
         HeaderReference headerReference = new HeaderReference();
@@ -627,8 +622,10 @@ namespace Norrivo
           (OpenXmlElement) footerReference
         });
       }
-      this.wtitlePg = new TitlePage();
-      this.w_evenAndOddHeaders = new EvenAndOddHeaders();
+      if (FirstPageHeader != null || FirstPageFooter != null)
+        this.wtitlePg = new TitlePage();
+      if (EvenPagesHeader != null || EvenPagesFooter != null)
+        this.w_evenAndOddHeaders = new EvenAndOddHeaders();
     }
 
     public DocumentFormat.OpenXml.Wordprocessing.Paragraph CreateWordParagraph(Paragraph ThisParagraph, string UniqueId)
@@ -769,9 +766,10 @@ namespace Norrivo
                 }
                 Image ThisImage = current.Image;
                 this.SaveImage(ThisImage, UniqueId);
+                // A picture that could not be read is written as its message.
                 run = new DocumentFormat.OpenXml.Wordprocessing.Run(new OpenXmlElement[1]
                 {
-                  (OpenXmlElement) this.CreateDrawing(ThisImage)
+                  ThisImage.Errors ? (OpenXmlElement) new DocumentFormat.OpenXml.Wordprocessing.Text(ThisImage.ErrorMessage) : (OpenXmlElement) this.CreateDrawing(ThisImage)
                 });
                 element.Append(new OpenXmlElement[1]
                 {
@@ -1146,19 +1144,18 @@ namespace Norrivo
       DocumentFormat.OpenXml.Drawing.Wordprocessing.EffectExtent effectExtent = new DocumentFormat.OpenXml.Drawing.Wordprocessing.EffectExtent();
       if (img.BorderColour != "")
       {
-        // Border width in points is converted to EMUs and multiplied by 10. Example: 1 pt gives
-        // 1270 × 10 = 12700 on each edge.
-        effectExtent.TopEdge = (Int64Value) (long) (Document.pointsToEMUs(img.BorderWidth) * 10U);
-        effectExtent.LeftEdge = (Int64Value) (long) (Document.pointsToEMUs(img.BorderWidth) * 10U);
-        effectExtent.BottomEdge = (Int64Value) (long) (Document.pointsToEMUs(img.BorderWidth) * 10U);
-        effectExtent.RightEdge = (Int64Value) (long) (Document.pointsToEMUs(img.BorderWidth) * 10U);
+        // Border width in points is converted to EMUs. Example: 1 pt gives 12700 on each edge.
+        effectExtent.TopEdge = (Int64Value) (long) Document.pointsToEMUs(img.BorderWidth);
+        effectExtent.LeftEdge = (Int64Value) (long) Document.pointsToEMUs(img.BorderWidth);
+        effectExtent.BottomEdge = (Int64Value) (long) Document.pointsToEMUs(img.BorderWidth);
+        effectExtent.RightEdge = (Int64Value) (long) Document.pointsToEMUs(img.BorderWidth);
       }
       else
       {
         effectExtent.TopEdge = (Int64Value) (long) Document.pointsToEMUs(0.0);
         effectExtent.LeftEdge = (Int64Value) (long) Document.pointsToEMUs(0.0);
-        effectExtent.BottomEdge = (Int64Value) (long) Document.pointsToEMUs(1.0);
-        effectExtent.RightEdge = (Int64Value) (long) Document.pointsToEMUs(0.5);
+        effectExtent.BottomEdge = (Int64Value) (long) Document.pointsToEMUs(0.1);
+        effectExtent.RightEdge = (Int64Value) (long) Document.pointsToEMUs(0.05);
       }
       DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent extent = new DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent();
       extent.Cx = (Int64Value) img.OutputWidth;
@@ -1252,9 +1249,9 @@ namespace Norrivo
             (OpenXmlElement) colorModelHex
           })
         });
-        // The outline width uses the same × 10 scaling as the effect extent, so the border fits
-        // inside the space reserved for it.
-        outline.Width = (Int32Value) ((int) Document.pointsToEMUs(img.BorderWidth) * 10);
+        // The outline width is the same as the effect extent, so the border fits inside the space
+        // reserved for it.
+        outline.Width = (Int32Value) (int) Document.pointsToEMUs(img.BorderWidth);
         ThisProperties.Append(new OpenXmlElement[1]
         {
           (OpenXmlElement) outline
@@ -1518,11 +1515,16 @@ namespace Norrivo
       });
       TableGrid tableGrid = new TableGrid();
       uint columnsWidth = 0;
+      int unsetColumns = 0;
       for (int index = 0; index < ThisTable.Columns.Count; ++index)
+      {
         columnsWidth += ThisTable.Columns[index].Width;
-      // Columns without a width share what is left of the page width evenly across all columns,
-      // rounded down. Example: page 12240, fixed widths 4000, 4 columns gives 2060 each.
-      double defaultColumnWidth = Math.Floor(((double) (uint) this.PageWidth - (double) columnsWidth) / (double) ThisTable.Columns.Count);
+        if (ThisTable.Columns[index].Width == 0U)
+          ++unsetColumns;
+      }
+      // Columns without a width share what is left of the page width evenly among themselves,
+      // rounded down. Example: page 12240, fixed widths 4000, 2 of 4 columns unset gives 4120 each.
+      double defaultColumnWidth = Math.Floor(((double) (uint) this.PageWidth - (double) columnsWidth) / (double) unsetColumns);
       foreach (Column column in ThisTable.Columns)
       {
         GridColumn gridColumn = new GridColumn();
@@ -1744,7 +1746,8 @@ namespace Norrivo
                   }
                   Image img = content.Image;
                   DocumentFormat.OpenXml.Wordprocessing.Run imageRun = (DocumentFormat.OpenXml.Wordprocessing.Run) null;
-                  if (img.ImageId == null || img.ImageId == "")
+                  // Stored once for each container (body, header or footer), as SaveImage keys it.
+                  if (!this.imageInPart.ContainsKey(img.ImageId + UniqueId))
                   {
                     this.SaveImage(img, UniqueId);
                     if (img.Errors)
@@ -1881,6 +1884,7 @@ namespace Norrivo
     {
       byte[] numArray = (byte[]) null;
       System.Drawing.Bitmap Bitmap = (System.Drawing.Bitmap) null;
+      OpenXmlPart existingPart;
       if (ThisImage.ImageId == null || ThisImage.ImageId == "")
         ThisImage.ReservedI(Document.GetNextId());
       string imageId = ThisImage.ImageId;
@@ -1889,7 +1893,7 @@ namespace Norrivo
       if (this.currentHeaderOrFooterPart != null)
       {
         // The key joins the image id with the container id, so the same image gets one part per
-        // container and a repeated image is written only once.
+        // container; a repeated image is written again into the part it already has.
         if (!this.imageInPart.ContainsKey(imageId + UniqueId))
         {
           // Every image part is declared as JPEG whatever the source format. The id given here is
@@ -1897,12 +1901,16 @@ namespace Norrivo
           this.imagePart = this.currentHeaderOrFooterPart.AddNewPart<ImagePart>("image/jpeg", imageId);
           this.imageInPart.Add(imageId + UniqueId, 0);
         }
+        else if (this.currentHeaderOrFooterPart.TryGetPartById(imageId, out existingPart))
+          this.imagePart = (ImagePart) existingPart;
       }
       else if (!this.imageInPart.ContainsKey(imageId + UniqueId))
       {
         this.imagePart = this.mainPart.AddNewPart<ImagePart>("image/jpeg", imageId);
         this.imageInPart.Add(imageId + UniqueId, 0);
       }
+      else if (this.mainPart.TryGetPartById(imageId, out existingPart))
+        this.imagePart = (ImagePart) existingPart;
       if (ThisImage.ImageArray == null)
       {
         try
@@ -1940,6 +1948,7 @@ namespace Norrivo
       float verticalResolution = (double) Bitmap.VerticalResolution == 0.0 ? 96f : Bitmap.VerticalResolution;
       float horizontalResolution = (double) Bitmap.HorizontalResolution == 0.0 ? 96f : Bitmap.HorizontalResolution;
       ThisImage.ReservedH((long) ((float) Bitmap.Height / verticalResolution * 914400f), (long) ((float) Bitmap.Width / horizontalResolution * 914400f));
+      Bitmap.Dispose();
       using (BinaryWriter binaryWriter = new BinaryWriter(this.imagePart.GetStream()))
       {
         binaryWriter.Write(numArray);

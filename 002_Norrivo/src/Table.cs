@@ -47,7 +47,7 @@ namespace Norrivo
         /// <summary>
         /// Indent method used, typically "dxa" or "auto" if left at "auto", any value in LeftIndentation will be ignored. "dxa" Requires the units to be expressed in units of 635 per pixel.
         /// </summary>
-        public TableWidthUnitValues LeftIndentationUnits = TableWidthUnitValues.Pct;
+        public TableWidthUnitValues LeftIndentationUnits = TableWidthUnitValues.Dxa;
 
         /// <summary>
         /// A value of -1 is the default for every cell margin and marks it as unset.

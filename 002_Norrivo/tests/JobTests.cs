@@ -273,7 +273,7 @@ namespace Norrivo.Tests
         public void Job11_Units_ConvertToTwipsEmusAndHex()
         {
             Assert.Equal(new[] { 210U, 720U, 1440U }, new[] { Document.pointsToDxa(10.5), Document.inchsToDxa(0.5), Document.cmsToDxa(2.54) });
-            Assert.Equal(new[] { 1270U, 914400U, 914400U }, new[] { Document.pointsToEMUs(1), Document.inchsToEMUs(1), Document.cmsToEMUs(2.54) });
+            Assert.Equal(new[] { 12700U, 914400U, 914400U }, new[] { Document.pointsToEMUs(1), Document.inchsToEMUs(1), Document.cmsToEMUs(2.54) });
 
             string FileName = TestFiles.NewPath();
             using (Document Doc = new Document(FileName))

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Validation;
@@ -97,29 +98,41 @@ namespace Norrivo.Tests
         {
             string FileName = TestFiles.NewPath();
             string PictureFile = TestFiles.PictureFile(40, 20);
+            byte[] Small = TestFiles.Picture(10, 10);
+            byte[] InCell = TestFiles.Picture(8, 8);
             using (Document Doc = new Document(FileName))
             {
                 Image FromFile = new Image(PictureFile) { Scaling = 50, BorderColour = "FF0000", BorderWidth = 0.5 };
-                Image FromBytes = new Image(TestFiles.Picture(10, 10)) { WidthScaling = 200, HeightScaling = 300 };
+                Image FromBytes = new Image(Small) { WidthScaling = 200, HeightScaling = 300 };
                 Table Grid = new Table(1, 1);
-                Grid[0][0].Append(new Image(TestFiles.Picture(8, 8)));
+                Grid[0][0].Append(new Image(InCell));
+                // A picture of the body's used again in a table of the header.
+                Table HeaderGrid = new Table(1, 1);
+                HeaderGrid[0][0].Append(FromBytes);
 
-                Doc.Append(new Header(new Paragraph(new Image(PictureFile))), null);
-                Doc.Append(new Paragraph(FromFile, FromBytes), Grid);
+                // FromBytes again, after the cell's picture was stored: its own part is written.
+                Doc.Append(new Paragraph(FromFile, FromBytes), Grid, new Paragraph(FromBytes));
+                Doc.Append(new Header(new Paragraph(new Image(PictureFile)), HeaderGrid), null);
             }
 
             using (var Saved = TestFiles.Open(FileName))
             {
                 W.Drawing[] Drawings = TestFiles.Body(Saved).Descendants<W.Drawing>().ToArray();
-                Assert.Equal(new[] { "190500x95250", "190500x285750", "76200x76200" }, Drawings.Select(D => D.Inline.Extent.Cx.Value + "x" + D.Inline.Extent.Cy.Value));
+                Assert.Equal(new[] { "190500x95250", "190500x285750", "76200x76200", "190500x285750" }, Drawings.Select(D => D.Inline.Extent.Cx.Value + "x" + D.Inline.Extent.Cy.Value));
                 Assert.Equal(6350, Drawings[0].Descendants<DocumentFormat.OpenXml.Drawing.Outline>().Single().Width.Value);
-                foreach (var Blip in TestFiles.Body(Saved).Descendants<DocumentFormat.OpenXml.Drawing.Blip>())
-                {
-                    Assert.IsType<DocumentFormat.OpenXml.Packaging.ImagePart>(Saved.MainDocumentPart.GetPartById(Blip.Embed.Value));
-                }
+                Assert.Equal(new[] { File.ReadAllBytes(PictureFile), Small, InCell, Small }, TestFiles.Body(Saved).Descendants<DocumentFormat.OpenXml.Drawing.Blip>().Select(Blip => Bytes(Saved.MainDocumentPart.GetPartById(Blip.Embed.Value))));
                 var HeaderPart = Saved.MainDocumentPart.HeaderParts.Single();
-                var HeaderBlip = HeaderPart.Header.Descendants<DocumentFormat.OpenXml.Drawing.Blip>().Single();
-                Assert.True(((DocumentFormat.OpenXml.Packaging.ImagePart)HeaderPart.GetPartById(HeaderBlip.Embed.Value)).GetStream().Length > 0);
+                Assert.Equal(new[] { File.ReadAllBytes(PictureFile), Small }, HeaderPart.Header.Descendants<DocumentFormat.OpenXml.Drawing.Blip>().Select(Blip => Bytes(HeaderPart.GetPartById(Blip.Embed.Value))));
+            }
+        }
+
+        static byte[] Bytes(DocumentFormat.OpenXml.Packaging.OpenXmlPart ImagePart)
+        {
+            using (Stream Content = ImagePart.GetStream())
+            using (MemoryStream Copy = new MemoryStream())
+            {
+                Content.CopyTo(Copy);
+                return Copy.ToArray();
             }
         }
 
@@ -199,7 +212,7 @@ namespace Norrivo.Tests
         }
 
         [Fact]
-        public void Picture_AMissingFile_WritesItsMessageAsText()
+        public void Picture_AMissingOrUnreadableFile_WritesItsMessageAsText()
         {
             string Missing = TestFiles.NewPath(".png");
             Table Grid = new Table(1, 1);
@@ -208,10 +221,22 @@ namespace Norrivo.Tests
             using (Document Doc = new Document(FileName, new Paragraph(new Image(Missing)), Grid))
             {
             }
+            // A file that is there but holds no picture fails only when it is read.
+            string NotAPicture = TestFiles.NewPath(".png");
+            File.WriteAllText(NotAPicture, "not a picture");
+            string UnreadFile = TestFiles.NewPath();
+            using (Document Doc = new Document(UnreadFile, new Paragraph(new Image(NotAPicture))))
+            {
+            }
             using (var Saved = TestFiles.Open(FileName))
             {
                 Assert.Equal(new[] { "File Not found at " + Missing, "File Not found at " + Missing }, TestFiles.Body(Saved).Descendants<W.Text>().Select(T => T.Text));
                 Assert.Empty(Saved.MainDocumentPart.ImageParts);
+            }
+            using (var Saved = TestFiles.Open(UnreadFile))
+            {
+                Assert.Empty(TestFiles.Body(Saved).Descendants<W.Drawing>());
+                Assert.NotEqual("", TestFiles.Body(Saved).Descendants<W.Text>().Single().Text);
             }
         }
 
