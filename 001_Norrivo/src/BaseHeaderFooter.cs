@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 
-using iio = System.IO;
-
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
-using OXWP = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Norrivo
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-
-using iio = System.IO;
 using System.Collections.Generic;
 
 using DocumentFormat.OpenXml;

@@ -1,5 +1,4 @@
-using System.
-Drawing;
+using System.Drawing;
 
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Office2010.Word;
