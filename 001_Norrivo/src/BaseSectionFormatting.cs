@@ -149,7 +149,7 @@ namespace Norrivo
                         // The last column gets no spacing after it, so the gaps plus widths fit
                         // within the text area.
                         if (i != value - 1)
-                            TempCol.SpacAfter = 1134;
+                            TempCol.SpaceAfter = 1134;
                         columns.Add(TempCol);
                     }
 

@@ -630,7 +630,7 @@ namespace Norrivo
 
                 for (int i = 0; i < ThisSection.Columns; i++)
                 {
-                    ColumnProperty = new DocumentFormat.OpenXml.Wordprocessing.Column() { Width = ThisSection[i].Width.ToString(), Space = ThisSection[i].SpacAfter.ToString() };
+                    ColumnProperty = new DocumentFormat.OpenXml.Wordprocessing.Column() { Width = ThisSection[i].Width.ToString(), Space = ThisSection[i].SpaceAfter.ToString() };
                     ColumnProperties.Append(ColumnProperty);
                 }
 

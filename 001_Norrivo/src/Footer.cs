@@ -85,10 +85,10 @@ namespace Norrivo
         {
             foreach (string Item in MultipleItems)
             {
-                Paragraph ttb_Paragraph = new Paragraph(Item);
+                Paragraph ThisParagraph = new Paragraph(Item);
 
-                HeaderFooterContent ttb_Content = new HeaderFooterContent(ttb_Paragraph);
-                contents.Add(ttb_Content);
+                HeaderFooterContent NewContent = new HeaderFooterContent(ThisParagraph);
+                contents.Add(NewContent);
             }
         }
     }

@@ -35,7 +35,7 @@ namespace Norrivo
         /// Shared by every list in the process, so each new list gets the next level id (0, 1, 2,
         /// ...) however many documents are built.
         /// </summary>
-        private static int numerOfDocumentList;
+        private static int numberOfDocumentLists;
         public List<Paragraph> listOfParagraphs = new List<Paragraph>();
         private int levelId;
         public int Start = 1;
@@ -57,20 +57,20 @@ namespace Norrivo
             listType = ListType;
             this.Start = Start;
             // Post-increment: the first list created gets level id 0.
-            levelId = numerOfDocumentList++;
+            levelId = numberOfDocumentLists++;
         }
 
         public NumberedList(char BulletChar)
         {
             listType = enumDocumentListType.Bullet;
-            levelId = numerOfDocumentList++;
+            levelId = numberOfDocumentLists++;
             bulletChar = BulletChar;
         }
 
         public NumberedList(char BulletChar, string BulletFont)
         {
             listType = enumDocumentListType.Bullet;
-            levelId = numerOfDocumentList++;
+            levelId = numberOfDocumentLists++;
             bulletChar = BulletChar;
             bulletFont = BulletFont;
         }
@@ -127,12 +127,12 @@ namespace Norrivo
         {
             foreach (string Item in MultipleStrings)
             {
-                Paragraph ttb_Paragraph = new Paragraph(Item);
-                ttb_Paragraph.LeftIndentation = LeftIndent;
-                ttb_Paragraph.HangingIndentation = Hanging;
-                ttb_Paragraph.SpacingAfter = SpacingAfter;
-                ttb_Paragraph.SpacingBefore = SpacingBefore;
-                listOfParagraphs.Add(ttb_Paragraph);
+                Paragraph ThisParagraph = new Paragraph(Item);
+                ThisParagraph.LeftIndentation = LeftIndent;
+                ThisParagraph.HangingIndentation = Hanging;
+                ThisParagraph.SpacingAfter = SpacingAfter;
+                ThisParagraph.SpacingBefore = SpacingBefore;
+                listOfParagraphs.Add(ThisParagraph);
             }
         }
     }

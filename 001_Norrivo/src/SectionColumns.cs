@@ -12,7 +12,7 @@ namespace Norrivo
     public class SectionColumns
     {
         internal int Width;
-        internal int SpacAfter;
+        internal int SpaceAfter;
 
         public SectionColumns()
         {    

@@ -16,7 +16,7 @@ namespace Norrivo
         /// Shared across all lists in the process and never reset, so ids keep increasing across
         /// documents. The increment is not thread-safe.
         /// </summary>
-        static int numerOfDocumentList;
+        static int numberOfDocumentLists;
 
         private int levelId;
         private char bulletChar = '•';
@@ -50,7 +50,7 @@ namespace Norrivo
             listType = ListType;
             this.Start = Start;
             // Post-increment: the first list gets 0, the next 1, and so on.
-            levelId = numerOfDocumentList++;
+            levelId = numberOfDocumentLists++;
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace Norrivo
         {
             listType = enumDocumentListType.Bullet;
             // Start keeps its field default of 1 for bullet lists.
-            levelId = numerOfDocumentList++;
+            levelId = numberOfDocumentLists++;
             bulletChar = BulletChar;
         }
 
@@ -73,7 +73,7 @@ namespace Norrivo
         public NumberedList(char BulletChar, string BulletFont)
         {
             listType = enumDocumentListType.Bullet;
-            levelId = numerOfDocumentList++;
+            levelId = numberOfDocumentLists++;
             bulletChar = BulletChar;
             bulletFont = BulletFont;
         }
