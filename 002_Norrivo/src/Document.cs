@@ -117,7 +117,7 @@ namespace Norrivo
     {
       // A style gets an id once; the same Style object is then referenced by that id.
       if (ThisStyle.Id == null || ThisStyle.Id == "")
-        ThisStyle.ReservedI(Document.GetNextId());
+        ThisStyle.SetId(Document.GetNextId());
       if (this.styleDefinitionsPart == null)
       {
         // The styles part is created lazily, the first time a style is saved.
@@ -1886,7 +1886,7 @@ namespace Norrivo
       System.Drawing.Bitmap Bitmap = (System.Drawing.Bitmap) null;
       OpenXmlPart existingPart;
       if (ThisImage.ImageId == null || ThisImage.ImageId == "")
-        ThisImage.ReservedI(Document.GetNextId());
+        ThisImage.SetId(Document.GetNextId());
       string imageId = ThisImage.ImageId;
       // Images inside a header or footer must live in that part, because relationship ids are
       // resolved per part.
@@ -1947,7 +1947,7 @@ namespace Norrivo
       // libgdiplus, where Windows' GDI+ takes 96 DPI; 96 is taken here too.
       float verticalResolution = (double) Bitmap.VerticalResolution == 0.0 ? 96f : Bitmap.VerticalResolution;
       float horizontalResolution = (double) Bitmap.HorizontalResolution == 0.0 ? 96f : Bitmap.HorizontalResolution;
-      ThisImage.ReservedH((long) ((float) Bitmap.Height / verticalResolution * 914400f), (long) ((float) Bitmap.Width / horizontalResolution * 914400f));
+      ThisImage.SetHeightAndWidth((long) ((float) Bitmap.Height / verticalResolution * 914400f), (long) ((float) Bitmap.Width / horizontalResolution * 914400f));
       Bitmap.Dispose();
       using (BinaryWriter binaryWriter = new BinaryWriter(this.imagePart.GetStream()))
       {

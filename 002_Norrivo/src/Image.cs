@@ -23,7 +23,8 @@ namespace Norrivo
         private long outputWidth;
         private long outputHeight;
         /// <summary>
-        /// Stays 0 until ReservedH supplies the size, so scaling done earlier gives 0 output sizes.
+        /// Stays 0 until SetHeightAndWidth supplies the size, so scaling done earlier gives 0
+        /// output sizes.
         /// </summary>
         private long width;
         private long height;
@@ -101,8 +102,8 @@ namespace Norrivo
             { 
                 widthScalingPercent = value;
                 heightScalingPercent = value;
-                // Uses the size already held, so setting this before ReservedH gives 0 output
-                // until ReservedH recalculates from the stored percentage.
+                // Uses the size already held, so setting this before SetHeightAndWidth gives 0
+                // output until SetHeightAndWidth recalculates from the stored percentage.
                 outputHeight = (long)System.Math.Round((height * value) / 100, 0);
                 outputWidth = (long)System.Math.Round((width * value) / 100, 0);
             }
@@ -201,7 +202,7 @@ namespace Norrivo
         /// Stores the source size and recalculates both output sizes from the current percentages,
         /// so scaling set earlier still applies.
         /// </summary>
-        public void ReservedH(long NewHeight, long NewWidth)
+        public void SetHeightAndWidth(long NewHeight, long NewWidth)
         {
             height = NewHeight;
             outputHeight = (long)System.Math.Round(NewHeight * heightScalingPercent / 100);
@@ -213,7 +214,7 @@ namespace Norrivo
         /// Write-once: a second call throws, which keeps the id from changing after it has been
         /// assigned.
         /// </summary>
-        public void ReservedI(string Id)
+        public void SetId(string Id)
         {
             if (string.IsNullOrEmpty(imageId))
             {

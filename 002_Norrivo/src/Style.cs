@@ -59,7 +59,7 @@ namespace Norrivo
         /// <summary>
         /// Write-once: a second assignment throws.
         /// </summary>
-        public void ReservedI(string Id)
+        public void SetId(string Id)
         {
             if (string.IsNullOrEmpty(id))
             {
