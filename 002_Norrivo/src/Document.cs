@@ -48,7 +48,7 @@ namespace Norrivo
     private Numbering w_numbering;
     private NumberingProperties w_numPr;
     private SectionProperties documentSectionProperties = new SectionProperties();
-    private TitlePage wtitlePg;
+    private TitlePage w_titlePg;
     private EvenAndOddHeaders w_evenAndOddHeaders;
     private bool saved;
     private bool closed;
@@ -296,13 +296,13 @@ namespace Norrivo
 
     public void Append(Header ThisHeader, Footer ThisFooter)
     {
-      bool flag = false;
-      string nextId1 = Document.GetNextId();
-      string nextId2 = Document.GetNextId();
+      bool hasHeaderOrFooter = false;
+      string headerId = Document.GetNextId();
+      string footerId = Document.GetNextId();
       if (ThisHeader != null)
       {
-        flag = true;
-        this.headerPartFirstPage = this.mainPart.AddNewPart<HeaderPart>(nextId1);
+        hasHeaderOrFooter = true;
+        this.headerPartFirstPage = this.mainPart.AddNewPart<HeaderPart>(headerId);
         HeaderPart part = this.headerPartFirstPage;
         this.currentHeaderOrFooterPart = (OpenXmlPart) part;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
@@ -310,8 +310,8 @@ namespace Norrivo
       }
       if (ThisFooter != null)
       {
-        flag = true;
-        this.footerPartFirstPage = this.mainPart.AddNewPart<FooterPart>(nextId2);
+        hasHeaderOrFooter = true;
+        this.footerPartFirstPage = this.mainPart.AddNewPart<FooterPart>(footerId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartFirstPage;
         FooterPart part = this.footerPartFirstPage;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
@@ -320,12 +320,12 @@ namespace Norrivo
       // Reset so that images added to the body afterwards go to the main part and not to a header
       // part.
       this.currentHeaderOrFooterPart = (OpenXmlPart) null;
-      if (!flag)
+      if (!hasHeaderOrFooter)
         return;
       if (ThisHeader != null)
       {
         HeaderReference reference = new HeaderReference();
-        reference.Id = (StringValue) nextId1;
+        reference.Id = (StringValue) headerId;
         reference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.Default;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -335,7 +335,7 @@ namespace Norrivo
       if (ThisFooter == null)
         return;
       FooterReference footerReference = new FooterReference();
-      footerReference.Id = (StringValue) nextId2;
+      footerReference.Id = (StringValue) footerId;
       footerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.Default;
       this.documentSectionProperties.Append(new OpenXmlElement[1]
       {
@@ -399,16 +399,16 @@ namespace Norrivo
 
     public void Append(Header FirstPageHeader, Header EvenPagesHeader, Footer FirstPageFooter, Footer EvenPagesFooter)
     {
-      bool flag = false;
-      string nextId1 = Document.GetNextId();
-      string nextId2 = Document.GetNextId();
-      string nextId3 = Document.GetNextId();
-      string nextId4 = Document.GetNextId();
-      this.wtitlePg = (TitlePage) null;
+      bool hasHeaderOrFooter = false;
+      string firstPageHeaderId = Document.GetNextId();
+      string evenPagesHeaderId = Document.GetNextId();
+      string firstPageFooterId = Document.GetNextId();
+      string evenPagesFooterId = Document.GetNextId();
+      this.w_titlePg = (TitlePage) null;
       if (FirstPageHeader != null)
       {
-        flag = true;
-        this.headerPartFirstPage = this.mainPart.AddNewPart<HeaderPart>(nextId1);
+        hasHeaderOrFooter = true;
+        this.headerPartFirstPage = this.mainPart.AddNewPart<HeaderPart>(firstPageHeaderId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartFirstPage;
         HeaderPart part = this.headerPartFirstPage;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
@@ -416,8 +416,8 @@ namespace Norrivo
       }
       if (EvenPagesHeader != null)
       {
-        flag = true;
-        this.headerPartEvenPages = this.mainPart.AddNewPart<HeaderPart>(nextId2);
+        hasHeaderOrFooter = true;
+        this.headerPartEvenPages = this.mainPart.AddNewPart<HeaderPart>(evenPagesHeaderId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartEvenPages;
         HeaderPart part = this.headerPartEvenPages;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
@@ -425,8 +425,8 @@ namespace Norrivo
       }
       if (FirstPageFooter != null)
       {
-        flag = true;
-        this.footerPartFirstPage = this.mainPart.AddNewPart<FooterPart>(nextId3);
+        hasHeaderOrFooter = true;
+        this.footerPartFirstPage = this.mainPart.AddNewPart<FooterPart>(firstPageFooterId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartFirstPage;
         FooterPart part = this.footerPartFirstPage;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
@@ -434,20 +434,20 @@ namespace Norrivo
       }
       if (EvenPagesFooter != null)
       {
-        flag = true;
-        this.footerPartEvenPages = this.mainPart.AddNewPart<FooterPart>(nextId4);
+        hasHeaderOrFooter = true;
+        this.footerPartEvenPages = this.mainPart.AddNewPart<FooterPart>(evenPagesFooterId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartEvenPages;
         FooterPart part = this.footerPartEvenPages;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
         this.AddHeaderFooterContent((BaseHeaderFooter) EvenPagesFooter, (OpenXmlPartRootElement) part.Footer, this);
       }
       this.currentHeaderOrFooterPart = (OpenXmlPart) null;
-      if (!flag)
+      if (!hasHeaderOrFooter)
         return;
       if (FirstPageHeader != null)
       {
         HeaderReference headerReference = new HeaderReference();
-        headerReference.Id = (StringValue) nextId1;
+        headerReference.Id = (StringValue) firstPageHeaderId;
         headerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.First;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -457,7 +457,7 @@ namespace Norrivo
       if (EvenPagesHeader != null)
       {
         HeaderReference headerReference = new HeaderReference();
-        headerReference.Id = (StringValue) nextId2;
+        headerReference.Id = (StringValue) evenPagesHeaderId;
         headerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.Default;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -467,7 +467,7 @@ namespace Norrivo
       if (FirstPageFooter != null)
       {
         FooterReference footerReference = new FooterReference();
-        footerReference.Id = (StringValue) nextId3;
+        footerReference.Id = (StringValue) firstPageFooterId;
         footerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.First;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -477,7 +477,7 @@ namespace Norrivo
       if (EvenPagesFooter != null)
       {
         FooterReference footerReference = new FooterReference();
-        footerReference.Id = (StringValue) nextId4;
+        footerReference.Id = (StringValue) evenPagesFooterId;
         footerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.Default;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -488,24 +488,24 @@ namespace Norrivo
       // pages are never enabled in settings, so the even header is written as the default
       // reference.
       if (FirstPageHeader != null || FirstPageFooter != null)
-        this.wtitlePg = new TitlePage();
+        this.w_titlePg = new TitlePage();
     }
 
     public void Append(Header FirstPageHeader, Header EvenPagesHeader, Header OddPagesHeader, Footer FirstPageFooter, Footer EvenPagesFooter, Footer OddPagesFooter)
     {
-      bool flag = false;
-      string nextId1 = Document.GetNextId();
-      string nextId2 = Document.GetNextId();
-      string nextId3 = Document.GetNextId();
-      string nextId4 = Document.GetNextId();
-      string nextId5 = Document.GetNextId();
-      string nextId6 = Document.GetNextId();
-      this.wtitlePg = (TitlePage) null;
+      bool hasHeaderOrFooter = false;
+      string firstPageHeaderId = Document.GetNextId();
+      string evenPagesHeaderId = Document.GetNextId();
+      string oddPagesHeaderId = Document.GetNextId();
+      string firstPageFooterId = Document.GetNextId();
+      string evenPagesFooterId = Document.GetNextId();
+      string oddPagesFooterId = Document.GetNextId();
+      this.w_titlePg = (TitlePage) null;
       this.w_evenAndOddHeaders = (EvenAndOddHeaders) null;
       if (FirstPageHeader != null)
       {
-        flag = true;
-        this.headerPartFirstPage = this.mainPart.AddNewPart<HeaderPart>(nextId1);
+        hasHeaderOrFooter = true;
+        this.headerPartFirstPage = this.mainPart.AddNewPart<HeaderPart>(firstPageHeaderId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartFirstPage;
         HeaderPart part = this.headerPartFirstPage;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
@@ -513,8 +513,8 @@ namespace Norrivo
       }
       if (EvenPagesHeader != null)
       {
-        flag = true;
-        this.headerPartEvenPages = this.mainPart.AddNewPart<HeaderPart>(nextId2);
+        hasHeaderOrFooter = true;
+        this.headerPartEvenPages = this.mainPart.AddNewPart<HeaderPart>(evenPagesHeaderId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartEvenPages;
         HeaderPart part = this.headerPartEvenPages;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
@@ -522,8 +522,8 @@ namespace Norrivo
       }
       if (OddPagesHeader != null)
       {
-        flag = true;
-        this.headerPartOddPages = this.mainPart.AddNewPart<HeaderPart>(nextId3);
+        hasHeaderOrFooter = true;
+        this.headerPartOddPages = this.mainPart.AddNewPart<HeaderPart>(oddPagesHeaderId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.headerPartOddPages;
         HeaderPart part = this.headerPartOddPages;
         part.Header = new DocumentFormat.OpenXml.Wordprocessing.Header();
@@ -531,8 +531,8 @@ namespace Norrivo
       }
       if (FirstPageFooter != null)
       {
-        flag = true;
-        this.footerPartFirstPage = this.mainPart.AddNewPart<FooterPart>(nextId4);
+        hasHeaderOrFooter = true;
+        this.footerPartFirstPage = this.mainPart.AddNewPart<FooterPart>(firstPageFooterId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartFirstPage;
         FooterPart part = this.footerPartFirstPage;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
@@ -540,8 +540,8 @@ namespace Norrivo
       }
       if (EvenPagesFooter != null)
       {
-        flag = true;
-        this.footerPartEvenPages = this.mainPart.AddNewPart<FooterPart>(nextId5);
+        hasHeaderOrFooter = true;
+        this.footerPartEvenPages = this.mainPart.AddNewPart<FooterPart>(evenPagesFooterId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartEvenPages;
         FooterPart part = this.footerPartEvenPages;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
@@ -549,15 +549,15 @@ namespace Norrivo
       }
       if (OddPagesFooter != null)
       {
-        flag = true;
-        this.footerPartOddPages = this.mainPart.AddNewPart<FooterPart>(nextId6);
+        hasHeaderOrFooter = true;
+        this.footerPartOddPages = this.mainPart.AddNewPart<FooterPart>(oddPagesFooterId);
         this.currentHeaderOrFooterPart = (OpenXmlPart) this.footerPartOddPages;
         FooterPart part = this.footerPartOddPages;
         part.Footer = new DocumentFormat.OpenXml.Wordprocessing.Footer();
         this.AddHeaderFooterContent((BaseHeaderFooter) OddPagesFooter, (OpenXmlPartRootElement) part.Footer, this);
       }
       this.currentHeaderOrFooterPart = (OpenXmlPart) null;
-      if (!flag)
+      if (!hasHeaderOrFooter)
         return;
       // Even, default and first references are written for the parts given. The title page and
       // even/odd flags are set only with a first page or even page part, so that a missing one
@@ -565,7 +565,7 @@ namespace Norrivo
       if (EvenPagesHeader != null)
       {
         HeaderReference headerReference = new HeaderReference();
-        headerReference.Id = (StringValue) nextId2;
+        headerReference.Id = (StringValue) evenPagesHeaderId;
         headerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.Even;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -575,7 +575,7 @@ namespace Norrivo
       if (OddPagesHeader != null)
       {
         HeaderReference headerReference = new HeaderReference();
-        headerReference.Id = (StringValue) nextId3;
+        headerReference.Id = (StringValue) oddPagesHeaderId;
         headerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.Default;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -585,7 +585,7 @@ namespace Norrivo
       if (EvenPagesFooter != null)
       {
         FooterReference footerReference = new FooterReference();
-        footerReference.Id = (StringValue) nextId5;
+        footerReference.Id = (StringValue) evenPagesFooterId;
         footerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.Even;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -595,7 +595,7 @@ namespace Norrivo
       if (OddPagesFooter != null)
       {
         FooterReference footerReference = new FooterReference();
-        footerReference.Id = (StringValue) nextId6;
+        footerReference.Id = (StringValue) oddPagesFooterId;
         footerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.Default;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -605,7 +605,7 @@ namespace Norrivo
       if (FirstPageHeader != null)
       {
         HeaderReference headerReference = new HeaderReference();
-        headerReference.Id = (StringValue) nextId1;
+        headerReference.Id = (StringValue) firstPageHeaderId;
         headerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.First;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -615,7 +615,7 @@ namespace Norrivo
       if (FirstPageFooter != null)
       {
         FooterReference footerReference = new FooterReference();
-        footerReference.Id = (StringValue) nextId4;
+        footerReference.Id = (StringValue) firstPageFooterId;
         footerReference.Type = (EnumValue<HeaderFooterValues>) HeaderFooterValues.First;
         this.documentSectionProperties.Append(new OpenXmlElement[1]
         {
@@ -623,7 +623,7 @@ namespace Norrivo
         });
       }
       if (FirstPageHeader != null || FirstPageFooter != null)
-        this.wtitlePg = new TitlePage();
+        this.w_titlePg = new TitlePage();
       if (EvenPagesHeader != null || EvenPagesFooter != null)
         this.w_evenAndOddHeaders = new EvenAndOddHeaders();
     }
@@ -1140,7 +1140,7 @@ namespace Norrivo
       // The incremented counter value is used as the drawing id, so each drawing gets an id
       // distinct from the others.
       Document.GetNextId();
-      uint num = (uint) Document.IdCount;
+      uint drawingId = (uint) Document.IdCount;
       DocumentFormat.OpenXml.Drawing.Wordprocessing.EffectExtent effectExtent = new DocumentFormat.OpenXml.Drawing.Wordprocessing.EffectExtent();
       if (img.BorderColour != "")
       {
@@ -1161,7 +1161,7 @@ namespace Norrivo
       extent.Cx = (Int64Value) img.OutputWidth;
       extent.Cy = (Int64Value) img.OutputHeight;
       DocumentFormat.OpenXml.Drawing.Wordprocessing.DocProperties docProperties = new DocumentFormat.OpenXml.Drawing.Wordprocessing.DocProperties();
-      docProperties.Id = (UInt32Value) num;
+      docProperties.Id = (UInt32Value) drawingId;
       docProperties.Name = (StringValue) "Inline MultipleStrings Wrapping Picture";
       docProperties.Description = (StringValue) img.FileName;
       DocumentFormat.OpenXml.Drawing.GraphicFrameLocks graphicFrameLocks = new DocumentFormat.OpenXml.Drawing.GraphicFrameLocks();
@@ -1268,33 +1268,33 @@ namespace Norrivo
     {
       // Spans are clipped to the table edge. Example: 5 rows, RowIndex 3, RowSpan 4 gives
       // rowsToSpan 2.
-      int num1 = ThisTable.Rows.Count - RowIndex;
-      this.rowsToSpan = RowSpan >= num1 ? num1 : RowSpan;
-      int num2 = ThisTable.Columns.Count - ColumnIndex;
-      this.columnsToSpan = ColumnSpan >= num2 ? num2 : ColumnSpan;
+      int maxRowsToSpan = ThisTable.Rows.Count - RowIndex;
+      this.rowsToSpan = RowSpan >= maxRowsToSpan ? maxRowsToSpan : RowSpan;
+      int maxColumnsToSpan = ThisTable.Columns.Count - ColumnIndex;
+      this.columnsToSpan = ColumnSpan >= maxColumnsToSpan ? maxColumnsToSpan : ColumnSpan;
       // A column span stops at the first cell already claimed by an earlier merge. Example: span 4
       // with the third cell already marked gives columnsToSpan 2.
-      for (int index = 1; index < this.columnsToSpan; ++index)
+      for (int columnSpanCount = 1; columnSpanCount < this.columnsToSpan; ++columnSpanCount)
       {
-        if (MergeMap[RowIndex, ColumnIndex + index] != char.MinValue)
+        if (MergeMap[RowIndex, ColumnIndex + columnSpanCount] != char.MinValue)
         {
-          this.columnsToSpan = index;
+          this.columnsToSpan = columnSpanCount;
           break;
         }
       }
       if (RowSpan > 1)
       {
-        for (int index1 = 0; index1 < this.rowsToSpan; ++index1)
+        for (int rowSpanCount = 0; rowSpanCount < this.rowsToSpan; ++rowSpanCount)
         {
           // Every spanned row gets the continue marker first; the top row is overwritten with the
           // start marker after the loop, so the top row ends up with exactly one restart cell and
           // the rows below continue it.
-          MergeMap[RowIndex + index1, ColumnIndex] = ROWSPANCONTINUE;
+          MergeMap[RowIndex + rowSpanCount, ColumnIndex] = ROWSPANCONTINUE;
           // The clipped column span is written back to each covered cell, so later rows emit a
           // grid span that matches the top row.
-          ThisTable[RowIndex + index1][ColumnIndex].ColumnSpan = this.columnsToSpan;
-          for (int index2 = 1; index2 < this.columnsToSpan; ++index2)
-            MergeMap[RowIndex + index1, ColumnIndex + index2] = CELLSPANNEDIGNORE;
+          ThisTable[RowIndex + rowSpanCount][ColumnIndex].ColumnSpan = this.columnsToSpan;
+          for (int columnSpanCount = 1; columnSpanCount < this.columnsToSpan; ++columnSpanCount)
+            MergeMap[RowIndex + rowSpanCount, ColumnIndex + columnSpanCount] = CELLSPANNEDIGNORE;
         }
         MergeMap[RowIndex, ColumnIndex] = ROWSPANSTART;
       }
@@ -1302,8 +1302,8 @@ namespace Norrivo
       {
         MergeMap[RowIndex, ColumnIndex] = COLUMNONLYSPANNED;
         ThisTable[RowIndex][ColumnIndex].ColumnSpan = this.columnsToSpan;
-        for (int index = 1; index < this.columnsToSpan; ++index)
-          MergeMap[RowIndex, ColumnIndex + index] = CELLSPANNEDIGNORE;
+        for (int columnSpanCount = 1; columnSpanCount < this.columnsToSpan; ++columnSpanCount)
+          MergeMap[RowIndex, ColumnIndex + columnSpanCount] = CELLSPANNEDIGNORE;
       }
     }
 
@@ -1882,7 +1882,7 @@ namespace Norrivo
 
     private void SaveImage(Image ThisImage, string UniqueId)
     {
-      byte[] numArray = (byte[]) null;
+      byte[] byteArray = (byte[]) null;
       System.Drawing.Bitmap Bitmap = (System.Drawing.Bitmap) null;
       OpenXmlPart existingPart;
       if (ThisImage.ImageId == null || ThisImage.ImageId == "")
@@ -1917,10 +1917,10 @@ namespace Norrivo
         {
           using (FileStream fileStream = File.OpenRead(ThisImage.FileName))
           {
-            numArray = new byte[fileStream.Length];
+            byteArray = new byte[fileStream.Length];
             // The bytes are read first and the stream is rewound so the Bitmap can read it again
             // for its size.
-            fileStream.Read(numArray, 0, numArray.Length);
+            fileStream.Read(byteArray, 0, byteArray.Length);
             fileStream.Position = 0L;
             Bitmap = new System.Drawing.Bitmap((Stream) fileStream);
           }
@@ -1937,8 +1937,8 @@ namespace Norrivo
       else
       {
         MemoryStream memoryStream = new MemoryStream(ThisImage.ImageArray);
-        numArray = new byte[ThisImage.ImageArray.Length];
-        memoryStream.Read(numArray, 0, ThisImage.ImageArray.Length);
+        byteArray = new byte[ThisImage.ImageArray.Length];
+        memoryStream.Read(byteArray, 0, ThisImage.ImageArray.Length);
         memoryStream.Position = 0L;
         Bitmap = new System.Drawing.Bitmap((Stream) memoryStream);
       }
@@ -1951,7 +1951,7 @@ namespace Norrivo
       Bitmap.Dispose();
       using (BinaryWriter binaryWriter = new BinaryWriter(this.imagePart.GetStream()))
       {
-        binaryWriter.Write(numArray);
+        binaryWriter.Write(byteArray);
         binaryWriter.Flush();
       }
     }
@@ -2087,11 +2087,11 @@ namespace Norrivo
         (OpenXmlElement) pageMargin
       });
       // The title page flag is what makes Word use the first page references.
-      if (this.wtitlePg == null)
+      if (this.w_titlePg == null)
         return;
       XmlSection.Append(new OpenXmlElement[1]
       {
-        (OpenXmlElement) this.wtitlePg
+        (OpenXmlElement) this.w_titlePg
       });
     }
   }
