@@ -136,7 +136,7 @@ namespace Norrivo
                     columns = new List<SectionColumns>();
                     // Each gap is 1134, e.g. 3 columns give 2 gaps of 1134 = 2268 of spacing in
                     // total.
-                    double SpaceAfter = (int)Math.Ceiling((double)(1134 * (value - 1)));
+                    int SpaceAfter = 1134 * (value - 1);
                     // Uses the page width at the time of the call, so later changes to size,
                     // orientation or margins do not resize the columns. Example: 11907 - 1134 -
                     // 1134 - 2268 = 7371, divided by 3 gives 2457 per column.

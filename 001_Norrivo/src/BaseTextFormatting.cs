@@ -21,7 +21,7 @@ namespace Norrivo
             {
                 if (value != null)
                 {
-                    if ((Boolean)value && value != null)
+                    if ((Boolean)value)
                     {
                         if (UnderLineStyle == enumUnderlineValues.None)
                             UnderLineStyle = enumUnderlineValues.Single;
@@ -94,7 +94,7 @@ namespace Norrivo
             get { return fontSize; }
             set
             {
-                fontSize = (double)Math.Round(value * 2) / 2;
+                fontSize = Math.Round(value * 2) / 2;
             }
         }
 

@@ -466,7 +466,6 @@ namespace Norrivo
             this.CopyTo(DocStyle);
             ThisSection.CopyTo(this);
             DocStyle.CopyTo(ThisSection);
-            DocStyle = null;
             SectionProperties CurrentSectionProperties = CreateSectionProperties(ThisSection);
             DocumentFormat.OpenXml.Wordprocessing.Paragraph SectionBreakParagraph = new DocumentFormat.OpenXml.Wordprocessing.Paragraph(new ParagraphProperties(CurrentSectionProperties));
             return SectionBreakParagraph;
@@ -604,7 +603,7 @@ namespace Norrivo
             // Left, right, header and footer margins are cast to unsigned values. Top and bottom
             // are passed as they are.
             CurrentSectionProperties.Append(
-                new PageMargin() { Top = ThisSection.TopMargin, Bottom = ThisSection.BottomMargin, Left = (UInt32Value)(uint)ThisSection.LeftMargin, Right = (UInt32Value)(uint)ThisSection.RightMargin, Header = (UInt32Value)(uint)ThisSection.HeaderMargin, Footer = (UInt32Value)(uint)ThisSection.FooterMargin });
+                new PageMargin() { Top = ThisSection.TopMargin, Bottom = ThisSection.BottomMargin, Left = (uint)ThisSection.LeftMargin, Right = (uint)ThisSection.RightMargin, Header = (uint)ThisSection.HeaderMargin, Footer = (uint)ThisSection.FooterMargin });
 
             // 1 is treated as the default, so a page number restart is only written for other
             // start values.
@@ -806,8 +805,7 @@ namespace Norrivo
 
             // An empty run properties element is always added to the paragraph properties.
             CurrentRunProperties = new RunProperties();
-            if (CurrentRunProperties != null)
-                CurrentParagraphProperties.Append(CurrentRunProperties);
+            CurrentParagraphProperties.Append(CurrentRunProperties);
 
             // Prepended, because the runs were appended to the paragraph first.
             CurrentWordParagraph.PrependChild(CurrentParagraphProperties);
@@ -983,7 +981,7 @@ namespace Norrivo
             }
 
             // font colour
-            if (TextFormat.FontColour != "" && TextFormat.FontColour != "")
+            if (TextFormat.FontColour != "")
             {
                 CurrentStyleRunProperties.Append(new Color() { Val = TextFormat.FontColour });
             }
@@ -1008,7 +1006,7 @@ namespace Norrivo
             }
 
             // font RightToLeftText
-            if ((RightToLeft && (TextFormat.RightToLeft == null || TextFormat.RightToLeft == true)) || ((TextFormat.RightToLeft != null && TextFormat.RightToLeft == true) ))
+            if ((RightToLeft && (TextFormat.RightToLeft == null || TextFormat.RightToLeft == true)) || TextFormat.RightToLeft == true)
             {
                 CurrentStyleRunProperties.Append(new RightToLeftText());
                 }
@@ -1027,7 +1025,7 @@ namespace Norrivo
             {
                 CurrentRunProperties.Append(new RunFonts() { Ascii = CurrentRun.FontName });
             }
-            else if(SecondaryFormat.FontName != null && CurrentRun.FontName == null)
+            else if(SecondaryFormat.FontName != null)
             {
                 CurrentRunProperties.Append(new RunFonts() { Ascii = SecondaryFormat.FontName });
             }
@@ -1105,7 +1103,7 @@ namespace Norrivo
                 CurrentRunProperties.Append(new FontSize() { Val = (CurrentRun.FontSize * 2).ToString() });
                 CurrentRunProperties.Append(new FontSizeComplexScript() { Val = (CurrentRun.FontSize * 2).ToString() });
             }
-            else if (SecondaryFormat.FontSize != 0 && CurrentRun.FontSize == 0)
+            else if (SecondaryFormat.FontSize != 0)
             {
                 CurrentRunProperties.Append(new FontSize() { Val = (SecondaryFormat.FontSize * 2).ToString() });
                 CurrentRunProperties.Append(new FontSizeComplexScript() { Val = (SecondaryFormat.FontSize * 2).ToString() });
@@ -1131,7 +1129,7 @@ namespace Norrivo
             }
 
             // font RightToLeftText
-            if ((RightToLeft && (CurrentRun.RightToLeft == null || CurrentRun.RightToLeft == true) && (SecondaryFormat.RightToLeft == null || SecondaryFormat.RightToLeft == true)) || ((CurrentRun.RightToLeft != null && CurrentRun.RightToLeft == true && (SecondaryFormat.RightToLeft == null || SecondaryFormat.RightToLeft == true)) || (SecondaryFormat.RightToLeft != null && SecondaryFormat.RightToLeft == true && (CurrentRun.RightToLeft == null || CurrentRun.RightToLeft == true))))
+            if ((RightToLeft && (CurrentRun.RightToLeft == null || CurrentRun.RightToLeft == true) && (SecondaryFormat.RightToLeft == null || SecondaryFormat.RightToLeft == true)) || ((CurrentRun.RightToLeft == true && (SecondaryFormat.RightToLeft == null || SecondaryFormat.RightToLeft == true)) || (SecondaryFormat.RightToLeft == true && (CurrentRun.RightToLeft == null || CurrentRun.RightToLeft == true))))
             {
                 CurrentRunProperties.Append(new RightToLeftText());
             }
@@ -1153,19 +1151,19 @@ namespace Norrivo
             // every edge.
             if (img.BorderColour != "")
             {
-                effExtent.TopEdge = (long)pointsToEMUs(img.BorderWidth);
-                effExtent.LeftEdge = (long)pointsToEMUs(img.BorderWidth);
-                effExtent.BottomEdge = (long)pointsToEMUs(img.BorderWidth);
-                effExtent.RightEdge = (long)pointsToEMUs(img.BorderWidth);
+                effExtent.TopEdge = pointsToEMUs(img.BorderWidth);
+                effExtent.LeftEdge = pointsToEMUs(img.BorderWidth);
+                effExtent.BottomEdge = pointsToEMUs(img.BorderWidth);
+                effExtent.RightEdge = pointsToEMUs(img.BorderWidth);
             }
             else
             {
                 // Without a border, fixed small extents are used: 0 at top and left, 1270 at the
                 // bottom and 635 at the right.
-                effExtent.TopEdge = (long)pointsToEMUs(0);
-                effExtent.LeftEdge = (long)pointsToEMUs(0);
-                effExtent.BottomEdge = (long)pointsToEMUs(0.1);
-                effExtent.RightEdge = (long)pointsToEMUs(0.05);
+                effExtent.TopEdge = pointsToEMUs(0);
+                effExtent.LeftEdge = pointsToEMUs(0);
+                effExtent.BottomEdge = pointsToEMUs(0.1);
+                effExtent.RightEdge = pointsToEMUs(0.05);
             }
 
             
@@ -1450,7 +1448,7 @@ namespace Norrivo
             // layouts.
             if (ThisTable.TableLayout != TableLayoutValues.Autofit)
             {
-                properties.Append(new TableLayout() { Type = (TableLayoutValues)ThisTable.TableLayout });
+                properties.Append(new TableLayout() { Type = ThisTable.TableLayout });
             }
 
             // A cell margin of -1 is not set, so each side is written only when it is 0 or more.
@@ -1503,7 +1501,7 @@ namespace Norrivo
             // Width given to each zero-width column: the page width minus the sum of the set
             // widths, divided by the number of zero-width columns and rounded down. For example,
             // page 12240 with columns 3000, 0, 0 gives floor(9240 / 2) = 4620.
-            double remainingSpace = Math.Floor(((double)(uint)PageWidth - (double)totColSize) / unsetColumns);
+            double remainingSpace = Math.Floor(((double)PageWidth - totColSize) / unsetColumns);
             foreach (var col in ThisTable.Columns)
             {
                 if (col.Width == 0)

@@ -83,7 +83,7 @@ namespace Norrivo
             set { currentRun.PreserveSpacing = value; }
         }
 
-        public new Run FormatLastAddedRun
+        public Run FormatLastAddedRun
         {
             get { return currentRun; }
         }

@@ -958,11 +958,11 @@ namespace Norrivo
           (OpenXmlElement) color
         });
       }
-      if ((double) TextFormat.FontSize != 0.0)
+      if (TextFormat.FontSize != 0.0)
       {
         FontSize fontSize = new FontSize();
         // Font size is stored in half-points. Example: 10.5 pt is written as "21".
-        fontSize.Val = (StringValue) ((double) TextFormat.FontSize * 2.0).ToString();
+        fontSize.Val = (StringValue) (TextFormat.FontSize * 2.0).ToString();
         CurrentStyleRunProperties.Append(new OpenXmlElement[1]
         {
           (OpenXmlElement) fontSize
@@ -991,7 +991,7 @@ namespace Norrivo
           (OpenXmlElement) runFonts
         });
       }
-      else if (SecondaryFormat.FontName != null && CurrentRun.FontName == null)
+      else if (SecondaryFormat.FontName != null)
       {
         RunFonts runFonts = new RunFonts();
         runFonts.Ascii = (StringValue) SecondaryFormat.FontName;
@@ -1082,32 +1082,32 @@ namespace Norrivo
           (OpenXmlElement) color
         });
       }
-      if ((double) CurrentRun.FontSize != 0.0)
+      if (CurrentRun.FontSize != 0.0)
       {
         FontSize fontSize = new FontSize();
-        fontSize.Val = (StringValue) ((double) CurrentRun.FontSize * 2.0).ToString();
+        fontSize.Val = (StringValue) (CurrentRun.FontSize * 2.0).ToString();
         CurrentRunProperties.Append(new OpenXmlElement[1]
         {
           (OpenXmlElement) fontSize
         });
         FontSizeComplexScript fontSizeComplexScript = new FontSizeComplexScript();
-        fontSizeComplexScript.Val = (StringValue) ((double) CurrentRun.FontSize * 2.0).ToString();
+        fontSizeComplexScript.Val = (StringValue) (CurrentRun.FontSize * 2.0).ToString();
         CurrentRunProperties.Append(new OpenXmlElement[1]
         {
           (OpenXmlElement) fontSizeComplexScript
         });
       }
-      else if ((double) SecondaryFormat.FontSize != 0.0 && (double) CurrentRun.FontSize == 0.0)
+      else if (SecondaryFormat.FontSize != 0.0)
       {
         // Paragraph size is only used when the run has none of its own.
         FontSize fontSize = new FontSize();
-        fontSize.Val = (StringValue) ((double) SecondaryFormat.FontSize * 2.0).ToString();
+        fontSize.Val = (StringValue) (SecondaryFormat.FontSize * 2.0).ToString();
         CurrentRunProperties.Append(new OpenXmlElement[1]
         {
           (OpenXmlElement) fontSize
         });
         FontSizeComplexScript fontSizeComplexScript = new FontSizeComplexScript();
-        fontSizeComplexScript.Val = (StringValue) ((double) SecondaryFormat.FontSize * 2.0).ToString();
+        fontSizeComplexScript.Val = (StringValue) (SecondaryFormat.FontSize * 2.0).ToString();
         CurrentRunProperties.Append(new OpenXmlElement[1]
         {
           (OpenXmlElement) fontSizeComplexScript
@@ -1555,7 +1555,7 @@ namespace Norrivo
           tableCell = new DocumentFormat.OpenXml.Wordprocessing.TableCell();
           tableCellProperties = new TableCellProperties();
           TableCellWidth tableCellWidth = new TableCellWidth();
-          if ((double) cell.Width != 0.0)
+          if (cell.Width != 0.0)
           {
             tableCellWidth.Width = (StringValue) cell.Width.ToString();
             tableCellWidth.Type = (EnumValue<TableWidthUnitValues>) cell.WidthType;
@@ -1574,7 +1574,7 @@ namespace Norrivo
           {
             (OpenXmlElement) tableCellWidth
           });
-          if ((int) cell.RowSpan > 1 || (int) cell.ColumnSpan > 1)
+          if (cell.RowSpan > 1 || cell.ColumnSpan > 1)
           {
             // A cell already marked by an earlier merge is not mapped again. This keeps one merge
             // from overwriting another that was laid down first.
@@ -1582,7 +1582,7 @@ namespace Norrivo
             {
               if (this.mergeMap == null)
                 this.mergeMap = new char[ThisTable.Rows.Count, ThisTable.Columns.Count];
-              this.FillMergeMap(ThisTable, this.mergeMap, rowIndex, cellIndex, (int) cell.RowSpan, (int) cell.ColumnSpan);
+              this.FillMergeMap(ThisTable, this.mergeMap, rowIndex, cellIndex, cell.RowSpan, cell.ColumnSpan);
             }
           }
           if (this.mergeMap != null)
@@ -1593,12 +1593,12 @@ namespace Norrivo
               continue;
             if (this.mergeMap[rowIndex, cellIndex] == ROWSPANSTART)
             {
-              if ((int) cell.ColumnSpan > 1)
+              if (cell.ColumnSpan > 1)
                 tableCellProperties.Append(new OpenXmlElement[1]
                 {
                   (OpenXmlElement) new GridSpan()
                   {
-                    Val = (Int32Value) (int) cell.ColumnSpan
+                    Val = (Int32Value) cell.ColumnSpan
                   }
                 });
               VerticalMerge verticalMerge = new VerticalMerge();
@@ -1610,12 +1610,12 @@ namespace Norrivo
             }
             else if (this.mergeMap[rowIndex, cellIndex] == ROWSPANCONTINUE)
             {
-              if ((int) cell.ColumnSpan > 1)
+              if (cell.ColumnSpan > 1)
                 tableCellProperties.Append(new OpenXmlElement[1]
                 {
                   (OpenXmlElement) new GridSpan()
                   {
-                    Val = (Int32Value) (int) cell.ColumnSpan
+                    Val = (Int32Value) cell.ColumnSpan
                   }
                 });
               tableCellProperties.Append(new OpenXmlElement[1]
@@ -1629,7 +1629,7 @@ namespace Norrivo
               {
                 (OpenXmlElement) new GridSpan()
                 {
-                  Val = (Int32Value) (int) cell.ColumnSpan
+                  Val = (Int32Value) cell.ColumnSpan
                 }
               });
             }
@@ -1972,8 +1972,7 @@ namespace Norrivo
     {
       // The hex counter is also shared process-wide, so each list gets distinct identifier and
       // template codes.
-      int num = Document.hexCount = Document.hexCount + 1;
-      return num.ToString("X2");
+      return (Document.hexCount = Document.hexCount + 1).ToString("X2");
     }
 
     public static uint pointsToDxa(double Value)
@@ -2013,8 +2012,7 @@ namespace Norrivo
 
     public static string ColourToHex(System.Drawing.Color Colour)
     {
-      byte num = Colour.R;
-      return num.ToString("X2") + Colour.G.ToString("X2") + Colour.B.ToString("X2");
+      return Colour.R.ToString("X2") + Colour.G.ToString("X2") + Colour.B.ToString("X2");
     }
 
     private void AddHeaderFooterContent(BaseHeaderFooter HeaderOrFooter, OpenXmlPartRootElement XmlHeaderOrFooter, Document ThisDocument)
