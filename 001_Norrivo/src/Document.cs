@@ -1933,7 +1933,7 @@ namespace Norrivo
             // libgdiplus, where Windows' GDI+ takes 96 dpi; 96 is taken here too.
             float VerticalResolution = bitmap.VerticalResolution == 0 ? 96 : bitmap.VerticalResolution;
             float HorizontalResolution = bitmap.HorizontalResolution == 0 ? 96 : bitmap.HorizontalResolution;
-            ThisImage.SetHeightAndWidth((long)(bitmap.Height / VerticalResolution * 914400), (long)(bitmap.Width / HorizontalResolution * 914400));
+            ThisImage.SetHeightAndWidth((long)(bitmap.Height / VerticalResolution * (float)InchToEmus), (long)(bitmap.Width / HorizontalResolution * (float)InchToEmus));
             bitmap.Dispose();
 
 

@@ -1947,7 +1947,7 @@ namespace Norrivo
       // libgdiplus, where Windows' GDI+ takes 96 DPI; 96 is taken here too.
       float verticalResolution = (double) Bitmap.VerticalResolution == 0.0 ? 96f : Bitmap.VerticalResolution;
       float horizontalResolution = (double) Bitmap.HorizontalResolution == 0.0 ? 96f : Bitmap.HorizontalResolution;
-      ThisImage.SetHeightAndWidth((long) ((float) Bitmap.Height / verticalResolution * 914400f), (long) ((float) Bitmap.Width / horizontalResolution * 914400f));
+      ThisImage.SetHeightAndWidth((long) ((float) Bitmap.Height / verticalResolution * (float) InchToEmus), (long) ((float) Bitmap.Width / horizontalResolution * (float) InchToEmus));
       Bitmap.Dispose();
       using (BinaryWriter binaryWriter = new BinaryWriter(this.imagePart.GetStream()))
       {
