@@ -77,9 +77,9 @@ namespace Norrivo
         {
             foreach (string _item in MultipleItems)
             {
-                Paragraph _wordPara = new Paragraph(_item);
-                HeaderFooterContent _thisPara = new HeaderFooterContent(_wordPara);
-                contents.Add(_thisPara);
+                Paragraph _para = new Paragraph(_item);
+                HeaderFooterContent _content = new HeaderFooterContent(_para);
+                contents.Add(_content);
             }
         }
     }
